@@ -1,0 +1,12 @@
+using Ralronix.Core.Communication;
+
+
+
+namespace Ralronix.IST.iGPS.PublicInterface
+{
+    public interface IAddMeasurementPoint
+    {
+        bool Ret { get; }
+    }
+
+}

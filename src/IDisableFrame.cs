@@ -1,0 +1,11 @@
+using Ralronix.Core.Communication;
+
+
+
+namespace Ralronix.IST.iGPS.PublicInterface
+{
+    public interface IDisableFrame
+    {
+        bool Ret { get; }
+    }
+}

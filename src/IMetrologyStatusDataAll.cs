@@ -1,0 +1,11 @@
+using Ralronix.Core.Communication;
+using Ralronix.MetrologyData.StatusData;
+using Ralronix.Common.Mathematics;
+
+namespace Ralronix.IST.iGPS.PublicInterface
+{
+    public interface IMetrologyStatusDataAll
+    {
+        IMetrologyDeviceStatus StatusData { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ralronix.IST.iGPS.PublicInterface
+{
+    public interface ISuccessOrFailure
+    {
+        bool Ret { get; }
+    }
+}
