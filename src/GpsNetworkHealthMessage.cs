@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Ralronix.Core.Communication;
 using System.Collections.ObjectModel;
-using Ralronix.Core.Extensions;
 
 namespace Ralronix.IST.iGPS.PublicInterface
 {

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using Ralronix.Core.Extensions;
 
 namespace Ralronix.IST.iGPS.PublicInterface
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Ralronix.Core.Communication;
 using Ralronix.Common.Mathematics;
-using Ralronix.MetrologyData.SecurityLicenseData;
 using System.Collections.ObjectModel;
 
 namespace Ralronix.IST.iGPS.PublicInterface

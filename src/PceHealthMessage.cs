@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Ralronix.Core.Communication;
-using Ralronix.Core.Extensions;
 using System.Collections.ObjectModel;
 using Ralronix.MetrologyData;
 using Ralronix.MetrologyData.StatusData;

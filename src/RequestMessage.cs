@@ -42,6 +42,16 @@ namespace Ralronix.IST.iGPS.PublicInterface
             this.objects = new List<string>(objects);
         }
 
+        /// <summary>
+        /// Holds one object name, the way the IEnumerable constructor holds several; the setup
+        /// data stays null.
+        /// </summary>
+        public RequestMessage(Request request, string objectName)
+        {
+            this.request = request;
+            this.objects.Add(objectName);
+        }
+
         public RequestMessage(Request request, IEnumerable<string> objects, byte[] data)
         {
             this.request = request;

@@ -410,7 +410,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // stays in the list.
             lock (requestedMessage)
             {    
-                RequestMessage reqMsg = new RequestMessage(Request.AvailableFrames);
+                RequestMessage reqMsg = new RequestMessage(Request.GetAvailableFrames);
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -453,7 +453,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.FramePosition, frameName);
+                RequestMessage reqMsg = new RequestMessage(Request.GetFramePosition, frameName);
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -579,7 +579,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // callbacks. The callback list grows by one each time.
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.RegisterForiProbeButtonClick, frameName);
+                RequestMessage reqMsg = new RequestMessage(Request.RegisteriProbeButtonClick, frameName);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
@@ -610,7 +610,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                         // stays local.
                         if (list.Count == 1)
                         {
-                            RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForiProbeButtonClick, frameName);
+                            RequestMessage reqMsg = new RequestMessage(Request.UnRegisteriProbeButtonClick, frameName);
                             StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                             tcpConnection.Send(msg);
                             publicInterfaceLog.Info("UnRegisterForiProbeButtonClick: Command sent to server.");
@@ -639,7 +639,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // copy is invoked.
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.RegisterForFramePositionUpdates, frameName);
+                RequestMessage reqMsg = new RequestMessage(Request.RegisterForFrameUpdates, frameName);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
@@ -668,7 +668,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                         // The request carries the whole collection of names, not just this one. It
                         // is sent for each name that has no local callback list yet, so a call
                         // with two new names sends it twice.
-                        RequestMessage reqMsg = new RequestMessage(Request.RegisterForFramePositionUpdates, frameNames);
+                        RequestMessage reqMsg = new RequestMessage(Request.RegisterForFrameUpdates, frameNames);
                         StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                         tcpConnection.Send(msg);
                         publicInterfaceLog.Info("RegisterForFrameUpdates: Command sent to server.");
@@ -702,7 +702,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                         // frame is removed. Removing one of several callbacks stays local.
                         if (list.Count == 1)
                         {
-                            RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFramePositionUpdates, frameName);
+                            RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameUpdates, frameName);
                             StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                             tcpConnection.Send(msg);
                             publicInterfaceLog.Info("UnRegisterForFrameUpdates: Command sent to server.");
@@ -730,7 +730,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // always sends the unregister request.
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFramePositionUpdates, frameName);
+                RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameUpdates, frameName);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 publicInterfaceLog.Info("UnRegisterForFrameUpdates old version: Command sent to server.");
@@ -749,7 +749,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // dropped locally.
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFramePositionUpdates, frameNames);
+                RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameUpdates, frameNames);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 publicInterfaceLog.Info("UnRegisterForFrameUpdates batch version: Command sent to server.");
@@ -770,7 +770,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 // The server request is sent on every call, and each call appends another callback
                 // to the one shared list.
-                RequestMessage reqMsg = new RequestMessage(Request.RegisterForFreeNetworkCalibrationUpdates);
+                RequestMessage reqMsg = new RequestMessage(Request.RegisterForCalibrationUpdates);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 FreeNetworkCalibrationDelegates.Add(callback);
@@ -799,7 +799,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 // Clears every calibration callback at once; individual callbacks cannot be
                 // removed.
-                RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFreeNetworkCalibrationUpdates);
+                RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForCalibrationUpdates);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 FreeNetworkCalibrationDelegates.Clear();
@@ -1229,7 +1229,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.GetIGpsNetworkHealth, new string[] { });
+                RequestMessage reqMsg = new RequestMessage(Request.GetGpsNetworkHealth, new string[] { });
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -1379,7 +1379,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.CompleteAllStatuData);
+                RequestMessage reqMsg = new RequestMessage(Request.CompleteStatusData);
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -1464,7 +1464,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.ChecksBundlePointsStatus);
+                RequestMessage reqMsg = new RequestMessage(Request.GetBundlePointsStatus);
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -1788,7 +1788,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.LoadBundledData, new string[] { "" });
+                RequestMessage reqMsg = new RequestMessage(Request.LoadBundleData, new string[] { "" });
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -1814,7 +1814,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.SaveBundledData, new string[] { "" });
+                RequestMessage reqMsg = new RequestMessage(Request.SaveBundleData, new string[] { "" });
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -2127,7 +2127,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 // Arguments are sent as strings in the order frame name, then duration in
                 // milliseconds.
-                RequestMessage reqMsg = new RequestMessage(Request.iProbeLEDSet, new string[] { frameName, millisecondsOn.ToString() });
+                RequestMessage reqMsg = new RequestMessage(Request.SetiProbeLED, new string[] { frameName, millisecondsOn.ToString() });
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());

@@ -1,0 +1,8 @@
+using Ralronix.Core.Communication;
+
+namespace Ralronix.IST.iGPS.PublicInterface
+{
+    public interface IStopCollectingData
+    {
+    }
+}
