@@ -384,11 +384,11 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
             StreamMessage msg = null;
             // The short-circuit matters here. If a message is already queued, the method takes it
-            // without touching the event. A signal left over from that message can then make a
-            // later call return at once, and GetMessage will give null if the queue is empty by
-            // then.
-            if (receivedMessages[messageType].NumberofMessages > 0 ||
-                receivedMessages[messageType].MessageAddedEvent.WaitOne(timeout, true))
+            // without touching the event. A signal left over from that message can then wake a
+            // later call while the queue is empty, so the call waits again until a message is
+            // there.
+            while (msg == null && (receivedMessages[messageType].NumberofMessages > 0 ||
+                receivedMessages[messageType].MessageAddedEvent.WaitOne(timeout, true)))
             {
                 lock (receivedMessages)
                 {
@@ -455,6 +455,8 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.GetFramePosition, frameName);
                 requestedMessage.Add(reqMsg);
+                // Pushed frame updates share the reply's code and are queued too.
+                ClearObsoleteMessage((ushort)MessageTypes.FramePosition);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
@@ -495,7 +497,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             // A single manager is shared by every frame in the list. Its registration for updates
             // is made once, on the first frame.
-            ReferenceFrameManager frameManager = new ReferenceFrameManager();
+            ReferenceFrameManager frameManager = null;
             foreach (string frameName in frameNames)
             {
                 SetReferenceFrame(frameName, referenceFrame, ref frameManager);
@@ -858,7 +860,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // for each name.
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.RegisterForFrameContextUpdates, frameNames);
+                RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameContextUpdates, frameNames);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 publicInterfaceLog.Info("UnRegisterForFrameContextUpdates: Command sent to server.");
