@@ -134,11 +134,14 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// </summary>
         private void tcpConnection_MessageReceivedEvent(TcpConnection connection, StreamMessage message)
         {
-            // The check and insert are not done under the receivedMessages lock, while
-            // GetServerResponse may insert the same key from a request thread.
-            if (!receivedMessages.ContainsKey(message.Type))
+            // The check and insert are done under the receivedMessages lock, as GetServerResponse
+            // may insert the same key from a request thread.
+            lock (receivedMessages)
             {
-                receivedMessages[message.Type] = new MessageQueue(message.Type);
+                if (!receivedMessages.ContainsKey(message.Type))
+                {
+                    receivedMessages[message.Type] = new MessageQueue(message.Type);
+                }
             }
 
             // Check if it is an unrequested message update
@@ -377,9 +380,12 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// </summary>
         internal StreamMessage GetServerResponse(ushort messageType)
         {
-            if (!receivedMessages.ContainsKey(messageType))
+            lock (receivedMessages)
             {
-                receivedMessages.Add(messageType, new MessageQueue(messageType));
+                if (!receivedMessages.ContainsKey(messageType))
+                {
+                    receivedMessages.Add(messageType, new MessageQueue(messageType));
+                }
             }
 
             StreamMessage msg = null;

@@ -9,6 +9,23 @@
 //   context NAME STATUS              sets the frame's mobility (Unknown, Unavailable, Stable) and
 //                                    pushes its context (333) to a client registered for it
 //   drop                             closes the client's connection
+//   health IGPS TRANSMITTERS MONUMENTS
+//                                    the three health flags (true or false)
+//   transmitter NAME TX TY TZ RX RY RZ ERROR
+//                                    adds or moves a transmitter
+//   detector NAME FRAME [TRANSMITTER=ERROR ...]
+//                                    a detector on a frame, with its error for each transmitter
+//                                    it sees
+//   monument NAME TX TY TZ RX RY RZ ERROR [TRANSMITTER ...]
+//                                    a monument with the transmitters that see it (Stable when
+//                                    one does)
+//   pair OWNER NAME SAMPLESIZE RESOLUTION MULTIPATH [ignored]
+//                                    a transmitter pair of a detector or monument
+//   pce NAME AGENTID MUXINDEX ACTIVEINDEX [DETECTOR ...]
+//                                    a PCE with its detectors
+//   refs FRAME [NAME ...]            the reference frames GetFrameByDescriptionID gives for FRAME
+//   theta NAME VALUE                 a value collected for a theta pair; values are numbered from
+//                                    1 on, and GetThetaPairStatusData(ID) gives those after ID
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,6 +38,7 @@ using Ralronix.Common.Mathematics;
 using Ralronix.Core.Communication;
 using Ralronix.IST.iGPS.PublicInterface;
 using Ralronix.MetrologyData.StatusData;
+using Ralronix.MetrologyData.SetupData;
 
 namespace SurveyorStandIn
 {
@@ -38,6 +56,42 @@ namespace SurveyorStandIn
         private Dictionary<string, FrameStableStatus> frameStatus = new Dictionary<string, FrameStableStatus>();
         private List<string> positionUpdates = new List<string>();
         private List<string> contextUpdates = new List<string>();
+        private bool[] health = new bool[3];
+        private Dictionary<string, Transmitter> transmitters = new Dictionary<string, Transmitter>();
+        private Dictionary<string, Detector> detectors = new Dictionary<string, Detector>();
+        private Dictionary<string, Monument> monuments = new Dictionary<string, Monument>();
+        private Dictionary<string, List<ITransmitterPairHealth>> pairs = new Dictionary<string, List<ITransmitterPairHealth>>();
+        private Dictionary<string, Pce> pces = new Dictionary<string, Pce>();
+        private Dictionary<string, string[]> references = new Dictionary<string, string[]>();
+        private List<ThetaPairStatusData> thetaValues = new List<ThetaPairStatusData>();
+        private int threshold;
+        private bool running;
+
+        private class Transmitter
+        {
+            public Transform Position = NaNPose();
+            public double Error = double.NaN;
+            public bool Calibrated;
+        }
+
+        private class Detector
+        {
+            public string Frame = string.Empty;
+            public Dictionary<string, double> Errors = new Dictionary<string, double>();
+        }
+
+        private class Monument
+        {
+            public Transform Position = NaNPose();
+            public double Error = double.NaN;
+            public List<string> Transmitters = new List<string>();
+        }
+
+        private class Pce
+        {
+            public int AgentId, MuxIndex, ActiveIndex;
+            public List<string> Detectors = new List<string>();
+        }
         #endregion
 
         #region Start and stop
@@ -150,6 +204,101 @@ namespace SurveyorStandIn
                 case Request.UnRegisterForFrameContextUpdates:
                     Register(contextUpdates, args, false);
                     break;
+                case Request.CheckIGpsHealth:
+                case Request.CheckIGpsTransmittersHealth:
+                case Request.CheckIGpsMonumentsHealth:
+                    Send(MessageTypes.HealthStatus, new HealthStatusMessage(health[0], health[1], health[2]));
+                    break;
+                case Request.CheckFrameHealth:
+                    Send(MessageTypes.FrameHealthStatus, new FrameHealthStatusMessage(args[0], Status(args[0]) == FrameStableStatus.Stable));
+                    break;
+                case Request.GetDetectorHealth:
+                    Send(MessageTypes.DetectorHealth, DetectorHealth(args[0]));
+                    break;
+                case Request.GetFrameHealth:
+                    Send(MessageTypes.FrameHealth, FrameHealth(args[0]));
+                    break;
+                case Request.GetTransmitterHealth:
+                    Send(MessageTypes.TransmitterHealth, TransmitterHealth(args[0]));
+                    break;
+                case Request.GetMonumentHealth:
+                    Send(MessageTypes.MonumentHealth, MonumentHealth(args[0]));
+                    break;
+                case Request.GetFramesHealth:
+                    List<FramesHealthMessage.FrameInformation> frameList = new List<FramesHealthMessage.FrameInformation>();
+                    foreach (string frame in frames.Keys)
+                    {
+                        FrameHealthMessage frameHealth = FrameHealth(frame);
+                        int good = 0;
+                        foreach (string detector in frameHealth.Detectors)
+                        {
+                            if (detectors[detector].Errors.Count > 0)
+                            {
+                                good++;
+                            }
+                        }
+                        frameList.Add(new FramesHealthMessage.FrameInformation(frame, frames[frame], good, frameHealth.DetectorsCount - good, frameHealth.Status));
+                    }
+                    Send(MessageTypes.FramesHealth, new FramesHealthMessage(frameList));
+                    break;
+                case Request.GetTransmittersHealth:
+                    Send(MessageTypes.TransmittersHealth, new TransmittersHealthMessage(TransmittersHealth(transmitters.Keys)));
+                    break;
+                case Request.GetMonumentsHealth:
+                    Send(MessageTypes.MonumentsHealth, new MonumentsHealthMessage(MonumentsHealth()));
+                    break;
+                case Request.GetGpsNetworkHealth:
+                    Send(MessageTypes.GpsNetworkHealth, NetworkHealth());
+                    break;
+                case Request.GetDetectorTransmittersHealth:
+                case Request.GetMonumentTransmittersHealth:
+                    Send(MessageTypes.TransmitterPairsHealth, PairsHealth(args[0]));
+                    break;
+                case Request.GetDetectorsTransmittersHealth:
+                    Send(MessageTypes.TransmitterPairsHealth, new DetectorsTransmittersHealthMessage(PairsHealth(detectors.Keys)));
+                    break;
+                case Request.GetMonumentsTransmittersHealth:
+                    Send(MessageTypes.TransmitterPairsHealth, new DetectorsTransmittersHealthMessage(PairsHealth(monuments.Keys)));
+                    break;
+                case Request.CompleteStatusData:
+                    MetrologyStatusData status = new MetrologyStatusData();
+                    status.Detectors.AddRange(detectors.Keys);
+                    Send((ushort)iGPSSurveyorRunningAPIMessageCode.MetrologyAllStatusData, new MetrologyStatusDataAllMessage(status));
+                    break;
+                case Request.QuarrySurveyorStatus:
+                    Send(MessageTypes.QuarrySurveyoStatusMsg, new QuarrySurveyorStatusMessage(running));
+                    break;
+                case Request.GetFrameByDescriptionID:
+                    Send(MessageTypes.GetFrameByDescriptionID, new GetFrameByDescriptionIDMessage(references.ContainsKey(args[0]) ? references[args[0]] : new string[0]));
+                    break;
+                case Request.ThetaPairStatus:
+                    List<ThetaPairStatus> thetaPairs = new List<ThetaPairStatus>();
+                    List<string> thetaNames = new List<string>();
+                    foreach (ThetaPairStatusData value in thetaValues)
+                    {
+                        if (!thetaNames.Contains(value.Name))
+                        {
+                            thetaNames.Add(value.Name);
+                            ThetaPairStatus pair = new ThetaPairStatus();
+                            pair.Name = value.Name;
+                            pair.Threshold = threshold;
+                            thetaPairs.Add(pair);
+                        }
+                    }
+                    Send(MessageTypes.ThetaPairStatusMessage, new ThetaPairStatusMessage(thetaPairs));
+                    break;
+                case Request.ThetaPairStatusData:
+                    int after = Math.Max(0, Math.Min(int.Parse(args[0]), thetaValues.Count));
+                    Send(MessageTypes.ThetaPairStatusDataMessage, new ThetaPairStatusDataMessage(thetaValues.GetRange(after, thetaValues.Count - after)));
+                    break;
+                case Request.SetCurrentThreshold:
+                    int newThreshold = int.Parse(args[0]);
+                    if (newThreshold >= 0)
+                    {
+                        threshold = newThreshold;
+                    }
+                    Send(MessageTypes.SuccessOrFailureMessage, new SetCurrentThresholdMessage(newThreshold >= 0));
+                    break;
                 default:
                     Console.WriteLine("? {0} is not answered by the stand-in", request.Request);
                     break;
@@ -177,7 +326,154 @@ namespace SurveyorStandIn
             {
                 return frames[frame];
             }
+            return NaNPose();
+        }
+
+        private static Transform NaNPose()
+        {
             return new Transform(double.NaN, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN);
+        }
+
+        private FrameStableStatus Status(string frame)
+        {
+            return frameStatus.ContainsKey(frame) ? frameStatus[frame] : FrameStableStatus.Unknown;
+        }
+        #endregion
+
+        #region Health
+        private DetectorHealthMessage DetectorHealth(string name)
+        {
+            return new DetectorHealthMessage(name, detectors.ContainsKey(name) ? detectors[name].Errors : new Dictionary<string, double>());
+        }
+
+        private List<IDetectorHealth> DetectorsHealth(IEnumerable<string> names)
+        {
+            List<IDetectorHealth> list = new List<IDetectorHealth>();
+            foreach (string name in names)
+            {
+                list.Add(DetectorHealth(name));
+            }
+            return list;
+        }
+
+        private FrameHealthMessage FrameHealth(string frame)
+        {
+            Dictionary<string, IDetectorHealth> onFrame = new Dictionary<string, IDetectorHealth>();
+            foreach (KeyValuePair<string, Detector> detector in detectors)
+            {
+                if (detector.Value.Frame == frame)
+                {
+                    onFrame.Add(detector.Key, DetectorHealth(detector.Key));
+                }
+            }
+            return new FrameHealthMessage(frame, onFrame, Status(frame));
+        }
+
+        /// <summary>
+        /// A transmitter with the monuments it sees and the detectors that see it.
+        /// </summary>
+        private TransmitterHealthMessage TransmitterHealth(string name)
+        {
+            Transmitter transmitter = transmitters.ContainsKey(name) ? transmitters[name] : new Transmitter();
+            List<string> visibleMonuments = new List<string>();
+            foreach (KeyValuePair<string, Monument> monument in monuments)
+            {
+                if (monument.Value.Transmitters.Contains(name))
+                {
+                    visibleMonuments.Add(monument.Key);
+                }
+            }
+            Dictionary<string, DetectorHealthMessage> seenBy = new Dictionary<string, DetectorHealthMessage>();
+            foreach (KeyValuePair<string, Detector> detector in detectors)
+            {
+                if (detector.Value.Errors.ContainsKey(name))
+                {
+                    seenBy.Add(detector.Key, DetectorHealth(detector.Key));
+                }
+            }
+            return new TransmitterHealthMessage(name, transmitter.Position, transmitter.Error, visibleMonuments, seenBy);
+        }
+
+        private List<ITransmitterHealth> TransmittersHealth(IEnumerable<string> names)
+        {
+            List<ITransmitterHealth> list = new List<ITransmitterHealth>();
+            foreach (string name in names)
+            {
+                list.Add(TransmitterHealth(name));
+            }
+            return list;
+        }
+
+        private MonumentHealthMessage MonumentHealth(string name)
+        {
+            Monument monument = monuments.ContainsKey(name) ? monuments[name] : new Monument();
+            List<TransmitterHealthMessage> visible = new List<TransmitterHealthMessage>();
+            foreach (string transmitter in monument.Transmitters)
+            {
+                visible.Add(TransmitterHealth(transmitter));
+            }
+            return new MonumentHealthMessage(name, monument.Position, monument.Error, visible,
+                                             visible.Count > 0 ? MonumentStatus.Stable : MonumentStatus.Unknown);
+        }
+
+        private List<IMonumentHealth> MonumentsHealth()
+        {
+            List<IMonumentHealth> list = new List<IMonumentHealth>();
+            foreach (string name in monuments.Keys)
+            {
+                list.Add(MonumentHealth(name));
+            }
+            return list;
+        }
+
+        private GpsNetworkHealthMessage NetworkHealth()
+        {
+            List<IMonumentHealth> monumentList = MonumentsHealth();
+            int stable = 0;
+            foreach (IMonumentHealth monument in monumentList)
+            {
+                if (monument.Status == MonumentStatus.Stable)
+                {
+                    stable++;
+                }
+            }
+            int calibrated = 0;
+            foreach (Transmitter transmitter in transmitters.Values)
+            {
+                if (transmitter.Calibrated)
+                {
+                    calibrated++;
+                }
+            }
+            List<int> agents = new List<int>();
+            List<IPceHealth> pceList = new List<IPceHealth>();
+            foreach (KeyValuePair<string, Pce> pce in pces)
+            {
+                agents.Add(pce.Value.AgentId);
+                pceList.Add(new PceHealthMessage(pce.Key, PCEStatus.Connected, pce.Value.AgentId, PCEType.Iota, pce.Value.MuxIndex, pce.Value.ActiveIndex, DetectorsHealth(pce.Value.Detectors)));
+            }
+            List<IFrameHealth> frameList = new List<IFrameHealth>();
+            foreach (string frame in frames.Keys)
+            {
+                frameList.Add(FrameHealth(frame));
+            }
+            return new GpsNetworkHealthMessage(stable, monumentList.Count, calibrated, agents, frameList,
+                                               TransmittersHealth(transmitters.Keys), pceList, DetectorsHealth(detectors.Keys), monumentList);
+        }
+
+        private TransmitterPairsHealthMessage PairsHealth(string owner)
+        {
+            return new TransmitterPairsHealthMessage(owner, pairs.ContainsKey(owner) ? pairs[owner] : new List<ITransmitterPairHealth>());
+        }
+
+        private List<ITransmitterPairsHealth> PairsHealth(IEnumerable<string> owners)
+        {
+            List<ITransmitterPairsHealth> list = new List<ITransmitterPairsHealth>();
+            foreach (string owner in owners)
+            {
+                list.Add(PairsHealth(owner));
+            }
+            return list;
         }
         #endregion
 
@@ -219,6 +515,67 @@ namespace SurveyorStandIn
                             client.Close();
                             client = null;
                         }
+                        break;
+                    case "health":
+                        for (int i = 0; i < 3; i++)
+                        {
+                            health[i] = bool.Parse(words[i + 1]);
+                        }
+                        break;
+                    case "transmitter":
+                        Transmitter transmitter = transmitters.ContainsKey(words[1]) ? transmitters[words[1]] : new Transmitter();
+                        transmitter.Position = Pose(words, 2);
+                        transmitter.Error = Number(words[8]);
+                        transmitters[words[1]] = transmitter;
+                        break;
+                    case "detector":
+                        Detector detector = new Detector();
+                        detector.Frame = words[2];
+                        for (int i = 3; i < words.Length; i++)
+                        {
+                            string[] seen = words[i].Split('=');
+                            detector.Errors[seen[0]] = Number(seen[1]);
+                        }
+                        detectors[words[1]] = detector;
+                        break;
+                    case "monument":
+                        Monument monument = new Monument();
+                        monument.Position = Pose(words, 2);
+                        monument.Error = Number(words[8]);
+                        for (int i = 9; i < words.Length; i++)
+                        {
+                            monument.Transmitters.Add(words[i]);
+                        }
+                        monuments[words[1]] = monument;
+                        break;
+                    case "pair":
+                        if (!pairs.ContainsKey(words[1]))
+                        {
+                            pairs[words[1]] = new List<ITransmitterPairHealth>();
+                        }
+                        bool ignored = words.Length > 6 && words[6] == "ignored";
+                        pairs[words[1]].Add(new TransmitterPairHealthMessage(words[2], ignored ? DetectorStableStatus.NOT_TRACKED : DetectorStableStatus.STABLE,
+                                                                             Number(words[3]), Number(words[4]), ignored, Number(words[5])));
+                        break;
+                    case "pce":
+                        Pce pce = new Pce();
+                        pce.AgentId = int.Parse(words[2]);
+                        pce.MuxIndex = int.Parse(words[3]);
+                        pce.ActiveIndex = int.Parse(words[4]);
+                        for (int i = 5; i < words.Length; i++)
+                        {
+                            pce.Detectors.Add(words[i]);
+                        }
+                        pces[words[1]] = pce;
+                        break;
+                    case "refs":
+                        references[words[1]] = new List<string>(words).GetRange(2, words.Length - 2).ToArray();
+                        break;
+                    case "theta":
+                        ThetaPairStatusData value = new ThetaPairStatusData();
+                        value.Name = words[1];
+                        value.Value = Number(words[2]);
+                        thetaValues.Add(value);
                         break;
                     default:
                         throw new ArgumentException("unknown command " + words[0]);
