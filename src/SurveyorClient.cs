@@ -1526,7 +1526,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.StartBundle, new string[]{"false"});
+                RequestMessage reqMsg = new RequestMessage(Request.StartBundle, new string[]{alltransmitter ? "true" : "false"});
                 requestedMessage.Add(reqMsg);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());

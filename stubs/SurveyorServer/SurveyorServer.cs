@@ -26,6 +26,12 @@
 //   refs FRAME [NAME ...]            the reference frames GetFrameByDescriptionID gives for FRAME
 //   theta NAME VALUE                 a value collected for a theta pair; values are numbered from
 //                                    1 on, and GetThetaPairStatusData(ID) gives those after ID
+//   point FRAME ID                   a measurement point was taken: adds it and pushes it (213) to
+//                                    a client registered for calibration updates
+//   finished STATUS ...              the bundle finished: pushes the status text (214) to a client
+//                                    registered for it
+//   button FRAME MESSAGE ...         the probe's button was pressed: pushes the device's message
+//                                    (4000) to a client registered for the frame
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -38,6 +44,7 @@ using Ralronix.Common.Mathematics;
 using Ralronix.Core.Communication;
 using Ralronix.IST.iGPS.PublicInterface;
 using Ralronix.MetrologyData.StatusData;
+using Ralronix.MetrologyData.DeviceData;
 using Ralronix.MetrologyData.SetupData;
 
 namespace SurveyorStandIn
@@ -66,6 +73,22 @@ namespace SurveyorStandIn
         private List<ThetaPairStatusData> thetaValues = new List<ThetaPairStatusData>();
         private int threshold;
         private bool running;
+        private List<Point> points = new List<Point>();
+        private List<Point> savedPoints = new List<Point>();
+        private bool allTransmitters;
+        private bool calibrationUpdates;
+        private bool bundleFinishedUpdates;
+        private List<string> probeUpdates = new List<string>();
+        private MetrologySetupData setup = new MetrologySetupData();
+        private Dictionary<string, string> settings = new Dictionary<string, string>();
+
+        private class Point
+        {
+            public string Frame;
+            public int Id, Index;
+            public Transform Position;
+            public bool Calibrated;
+        }
 
         private class Transmitter
         {
@@ -129,6 +152,9 @@ namespace SurveyorStandIn
                         client = accepted;
                         positionUpdates.Clear();
                         contextUpdates.Clear();
+                        probeUpdates.Clear();
+                        calibrationUpdates = false;
+                        bundleFinishedUpdates = false;
                     }
                     Serve(accepted);
                 }
@@ -299,10 +325,196 @@ namespace SurveyorStandIn
                     }
                     Send(MessageTypes.SuccessOrFailureMessage, new SetCurrentThresholdMessage(newThreshold >= 0));
                     break;
+                case Request.GetBundleStatus:
+                    List<BundleStatusMessage.FreeNetworkTxStatus> bundle = new List<BundleStatusMessage.FreeNetworkTxStatus>();
+                    foreach (KeyValuePair<string, Transmitter> transmitter in transmitters)
+                    {
+                        int inTolerance = 0, outTolerance = 0;
+                        foreach (Detector detector in detectors.Values)
+                        {
+                            if (detector.Errors.ContainsKey(transmitter.Key))
+                            {
+                                if (detector.Errors[transmitter.Key] <= threshold) { inTolerance++; }
+                                else { outTolerance++; }
+                            }
+                        }
+                        Transmitter tx = transmitter.Value;
+                        bundle.Add(new BundleStatusMessage.FreeNetworkTxStatus(transmitter.Key, tx.Position, outTolerance, inTolerance, tx.Error, tx.Calibrated, tx.Calibrated ? tx.Error : double.NaN));
+                    }
+                    Send(MessageTypes.BundleStatusMessage, new BundleStatusMessage(bundle));
+                    break;
+                case Request.GetBundlePointsStatus:
+                    List<BundlePointsStatusMessage.FreeNetworkPointStatus> pointList = new List<BundlePointsStatusMessage.FreeNetworkPointStatus>();
+                    foreach (Point point in points)
+                    {
+                        pointList.Add(new BundlePointsStatusMessage.FreeNetworkPointStatus(point.Frame, point.Index, point.Id, point.Position, point.Calibrated, point.Calibrated ? 0.0 : double.NaN));
+                    }
+                    Send((ushort)iGPSSurveyorRunningAPIMessageCode.MetrologyBundlePointsStatus, new BundlePointsStatusMessage(pointList));
+                    break;
+                case Request.StartBundle:
+                    allTransmitters = bool.Parse(args[0]);
+                    Send(MessageTypes.StartBundleMessage, new StartBundleMessage(allTransmitters));
+                    break;
+                case Request.ResetBundle:
+                    points.Clear();
+                    foreach (Transmitter transmitter in transmitters.Values)
+                    {
+                        transmitter.Calibrated = false;
+                    }
+                    Send(MessageTypes.ResetBundleMessage, new ResetBundleMessage());
+                    break;
+                case Request.StartCollectingData:
+                    Send(MessageTypes.StartCollectingDataMessage, new StartCollectingDataMessage(allTransmitters));
+                    break;
+                case Request.StopCollectingData:
+                    Send(MessageTypes.StopCollectingDataMessage, new StopCollectingDataMessage(allTransmitters));
+                    break;
+                case Request.AddMeasurementPoint:
+                    Send(MessageTypes.AddMeasurementPointMessage, new AddMeasurementPointMessage(AddPoint(args[1], int.Parse(args[0]))));
+                    break;
+                case Request.RemoveMeasurementByMeasurementID:
+                case Request.RemoveMeasurementByIndex:
+                    Point removed = FindPoint(args[1], int.Parse(args[0]), request.Request == Request.RemoveMeasurementByIndex);
+                    Send(MessageTypes.SuccessOrFailureMessage, new SuccessOrFailureMessage(points.Remove(removed)));
+                    break;
+                case Request.AddDefaultCoordRefForAllTransmitters:
+                    foreach (Transmitter transmitter in transmitters.Values)
+                    {
+                        transmitter.Calibrated = true;
+                    }
+                    Send(MessageTypes.SuccessOrFailureMessage, new SuccessOrFailureMessage(transmitters.Count > 0));
+                    break;
+                case Request.SetBundleFrameReference:
+                    if (args.Count == 2 && FindPoint(args[1], int.Parse(args[0]), false) != null)
+                    {
+                        FindPoint(args[1], int.Parse(args[0]), false).Calibrated = true;
+                    }
+                    else if (args.Count == 1 && transmitters.ContainsKey(args[0]))
+                    {
+                        transmitters[args[0]].Calibrated = true;
+                    }
+                    Send(MessageTypes.SetBundleFrameReferenceMessage, new SetBundleFrameReferenceMessage());
+                    break;
+                case Request.SaveBundleData:
+                    savedPoints = new List<Point>(points);
+                    Send(MessageTypes.SaveBundledDataMessage, new SaveBundleDataMessage(string.Format("Saved {0} points", savedPoints.Count)));
+                    break;
+                case Request.LoadBundleData:
+                    points = new List<Point>(savedPoints);
+                    Send(MessageTypes.LoadBundledDataMessage, new LoadBundleDataMessage(string.Format("Loaded {0} points", points.Count)));
+                    break;
+                case Request.RegisterForCalibrationUpdates:
+                case Request.UnRegisterForCalibrationUpdates:
+                    calibrationUpdates = request.Request == Request.RegisterForCalibrationUpdates;
+                    break;
+                case Request.RegisterForBundleFinishedUpdates:
+                case Request.UnRegisterForBundleFinishedUpdates:
+                    bundleFinishedUpdates = request.Request == Request.RegisterForBundleFinishedUpdates;
+                    break;
+                case Request.AddMonument:
+                    bool added = !monuments.ContainsKey(args[0]);
+                    if (added)
+                    {
+                        Monument monument = new Monument();
+                        monument.Position = new Transform(double.Parse(args[1]), double.Parse(args[2]), double.Parse(args[3]),
+                                                          double.Parse(args[4]), double.Parse(args[5]), double.Parse(args[6]));
+                        monuments[args[0]] = monument;
+                    }
+                    Send(MessageTypes.AddMonumentMessageRet, new AddMonumentMessage(added));
+                    break;
+                case Request.RemoveMonument:
+                    Send(MessageTypes.RemoveMonumentMessageRet, new RemoveMonumentMessage(monuments.Remove(args[0])));
+                    break;
+                case Request.StartMetrologyServer:
+                    Send(MessageTypes.StartMetrologyServerRet, new StartMetrologyServerMessage(SetRunning(true)));
+                    break;
+                case Request.StopMetrologyServer:
+                    Send(MessageTypes.StopMetrologyServerRet, new StopMetrologyServerMessage(SetRunning(false)));
+                    break;
+                case Request.UploadSetupData:
+                    setup = new MetrologySetupData();
+                    int setupIndex = 0;
+                    setup.Deserialize(request.SetupData, ref setupIndex);
+                    if (args[0] == "Y")
+                    {
+                        SetRunning(false);
+                        SetRunning(true);
+                    }
+                    break;
+                case Request.CompleteSetupData:
+                    Send(MessageTypes.CompleteSetupDataMessage, new CompleteSetupDataMessage(setup));
+                    break;
+                case Request.SetServerSetting:
+                    settings[args[0] + "/" + args[1]] = args[2];
+                    Console.WriteLine("setting {0}/{1} = {2}", args[0], args[1], args[2]);
+                    Send(MessageTypes.SuccessOrFailureMessage, new SuccessOrFailureMessage(args[0] != "" && args[1] != ""));
+                    break;
+                case Request.RegisteriProbeButtonClick:
+                    Register(probeUpdates, args, true);
+                    break;
+                case Request.UnRegisteriProbeButtonClick:
+                    Register(probeUpdates, args, false);
+                    break;
+                case Request.SetiProbeLED:
+                    Send(MessageTypes.SuccessOrFailureMessage, new SuccessOrFailureMessage(frames.ContainsKey(args[0]) && int.Parse(args[1]) > 0));
+                    break;
                 default:
                     Console.WriteLine("? {0} is not answered by the stand-in", request.Request);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Adds a measurement point of a frame the stand-in holds, at the frame's pose.
+        /// </summary>
+        private bool AddPoint(string frame, int id)
+        {
+            if (!frames.ContainsKey(frame))
+            {
+                return false;
+            }
+            Point point = new Point();
+            point.Frame = frame;
+            point.Id = id;
+            point.Position = frames[frame];
+            foreach (Point other in points)
+            {
+                if (other.Frame == frame)
+                {
+                    point.Index = Math.Max(point.Index, other.Index + 1);
+                }
+            }
+            points.Add(point);
+            return true;
+        }
+
+        /// <summary>
+        /// A frame's measurement point by its id or by its index; null when there is none.
+        /// </summary>
+        private Point FindPoint(string frame, int number, bool byIndex)
+        {
+            foreach (Point point in points)
+            {
+                if (point.Frame == frame && (byIndex ? point.Index : point.Id) == number)
+                {
+                    return point;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Sets the running state and pushes it (513) when it changes; true when it changed.
+        /// </summary>
+        private bool SetRunning(bool value)
+        {
+            bool changed = running != value;
+            running = value;
+            if (changed)
+            {
+                Send(SurveyorRunningStatusMessage.TypeId, new SurveyorRunningStatusMessage(running));
+            }
+            return changed;
         }
 
         private static void Register(List<string> registered, IList<string> names, bool add)
@@ -576,6 +788,27 @@ namespace SurveyorStandIn
                         value.Name = words[1];
                         value.Value = Number(words[2]);
                         thetaValues.Add(value);
+                        break;
+                    case "point":
+                        if (AddPoint(words[1], int.Parse(words[2])) && calibrationUpdates)
+                        {
+                            Send(NumMeasurementPointUpdateMessage.TypeId, new NumMeasurementPointUpdateMessage(words[1], int.Parse(words[2])));
+                        }
+                        break;
+                    case "finished":
+                        if (bundleFinishedUpdates)
+                        {
+                            Send(BundleFinishedMessage.TypeId, new BundleFinishedMessage(string.Join(" ", words, 1, words.Length - 1)));
+                        }
+                        break;
+                    case "button":
+                        if (probeUpdates.Contains(words[1]))
+                        {
+                            DeviceEventArg deviceEvent = new DeviceEventArg();
+                            deviceEvent.DeviceName = words[1];
+                            deviceEvent.Message = string.Join(" ", words, 2, words.Length - 2);
+                            Send(iProbeButtonClickMessage.TypeId, new iProbeButtonClickMessage(deviceEvent));
+                        }
                         break;
                     default:
                         throw new ArgumentException("unknown command " + words[0]);
