@@ -25,10 +25,11 @@ namespace Ralronix.IST.iGPS.PublicInterface
             _ListAvailableServers.Clear();
             List<IPEndPoint> listEndPoint = new List<IPEndPoint>();
 
-            // Probes the 50 ports 8000 through 8049 on the multicast group.
+            // Probes the 50 ports 8000 through 8049 on the multicast group, or on the address that
+            // SURVEYOR_DISCOVERY_ADDRESS names.
             for(int i =8000; i < 8050; i ++)
             {
-                listEndPoint.Add(new IPEndPoint(IPAddress.Parse("224.0.0.200"), i));
+                listEndPoint.Add(new IPEndPoint(IPAddress.Parse(System.Environment.GetEnvironmentVariable("SURVEYOR_DISCOVERY_ADDRESS") ?? "224.0.0.200"), i));
             }
             // Search results come back through FoundServerInformation, so the list fills while
             // this thread waits.

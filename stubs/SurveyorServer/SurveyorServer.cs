@@ -1,7 +1,8 @@
 // Stand-in for the Surveyor server, which commands the tracking hardware and is not rebuilt here.
 // It lets the client library's code run: it serves one client at a time on 127.0.0.1, answers
 // each RequestMessage with the project's own message classes under the code SurveyorClient waits
-// for, and pushes the updates a client registered for. Its state is set by command lines, one
+// for, and pushes the updates a client registered for. It answers discovery probes on the first
+// free UDP port of 8000 to 8049 of 127.0.0.1. Its state is set by command lines, one
 // command a line (numbers in invariant culture, # starts a comment):
 //
 //   frame NAME TX TY TZ RX RY RZ     adds or moves a frame; pushes its position (3) to a client
@@ -57,6 +58,7 @@ namespace SurveyorStandIn
         private TcpListener listener;
         private TcpClient client;
         private object writeLock = new object();
+        private UdpClient discovery;
 
         #region State
         private Dictionary<string, Transform> frames = new Dictionary<string, Transform>();
@@ -128,13 +130,56 @@ namespace SurveyorStandIn
             Thread accept = new Thread(AcceptClients);
             accept.IsBackground = true;
             accept.Start();
+            for (int udpPort = 8000; udpPort < 8050 && discovery == null; udpPort++)
+            {
+                try
+                {
+                    discovery = new UdpClient(new IPEndPoint(IPAddress.Loopback, udpPort));
+                }
+                catch (SocketException)
+                {
+                    // Taken: the next port is tried.
+                }
+            }
+            if (discovery != null)
+            {
+                Thread answer = new Thread(AnswerProbes);
+                answer.IsBackground = true;
+                answer.Start();
+            }
             return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
         public void Stop()
         {
             listener.Stop();
+            if (discovery != null)
+            {
+                discovery.Close();
+            }
             Command("drop");
+        }
+
+        /// <summary>
+        /// Answers each discovery probe with the host name and the TCP port.
+        /// </summary>
+        private void AnswerProbes()
+        {
+            List<byte> answer = new List<byte>(ObjectSerializer.Serialize(Dns.GetHostName()));
+            answer.AddRange(ObjectSerializer.Serialize(((IPEndPoint)listener.LocalEndpoint).Port));
+            try
+            {
+                while (true)
+                {
+                    IPEndPoint from = null;
+                    discovery.Receive(ref from);
+                    discovery.Send(answer.ToArray(), answer.Count, from);
+                }
+            }
+            catch (Exception)
+            {
+                // Stop closed the socket.
+            }
         }
 
         /// <summary>
