@@ -51,7 +51,7 @@ namespace PublicInterface.Tests
                 Assert.False(standIn.Client.RemoveMeasurementByIndex("F1", 0).Ret);
                 points = standIn.Client.GetBundlePointsStatus().FreePointStatus;
                 Assert.Equal(12, points[0].MeasurementID);
-                Assert.Equal(1, points.Count);
+                Assert.Single(points);
             }
         }
 

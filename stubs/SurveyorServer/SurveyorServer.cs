@@ -82,7 +82,6 @@ namespace SurveyorStandIn
         private bool bundleFinishedUpdates;
         private List<string> probeUpdates = new List<string>();
         private MetrologySetupData setup = new MetrologySetupData();
-        private Dictionary<string, string> settings = new Dictionary<string, string>();
 
         private class Point
         {
@@ -490,7 +489,6 @@ namespace SurveyorStandIn
                     Send(MessageTypes.CompleteSetupDataMessage, new CompleteSetupDataMessage(setup));
                     break;
                 case Request.SetServerSetting:
-                    settings[args[0] + "/" + args[1]] = args[2];
                     Console.WriteLine("setting {0}/{1} = {2}", args[0], args[1], args[2]);
                     Send(MessageTypes.SuccessOrFailureMessage, new SuccessOrFailureMessage(args[0] != "" && args[1] != ""));
                     break;
