@@ -429,9 +429,10 @@ namespace SurveyorStandIn
                     Send(MessageTypes.SuccessOrFailureMessage, new SuccessOrFailureMessage(transmitters.Count > 0));
                     break;
                 case Request.SetBundleFrameReference:
-                    if (args.Count == 2 && FindPoint(args[1], int.Parse(args[0]), false) != null)
+                    Point reference = args.Count == 2 ? FindPoint(args[1], int.Parse(args[0]), false) : null;
+                    if (reference != null)
                     {
-                        FindPoint(args[1], int.Parse(args[0]), false).Calibrated = true;
+                        reference.Calibrated = true;
                     }
                     else if (args.Count == 1 && transmitters.ContainsKey(args[0]))
                     {
