@@ -121,7 +121,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public void Deserialize(byte[] data, ref int index)
         {
             // get the command
-            request = (Request)BitConverter.ToUInt16(data, 0);
+            request = (Request)BitConverter.ToUInt16(data, index);
             index += 2;
 
             // get the amount of classnames
@@ -154,6 +154,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 {
                     mData[i] = data[i + index];
                 }
+                index += setupDataSize;
             }
         }
         #endregion

@@ -20,11 +20,16 @@ namespace PublicInterface.Tests
             setup.Transmitters.Add("T1");
             RequestMessage sent = new RequestMessage(Request.UploadSetupData, new string[] { "Y", "Ab" }, setup.Serialize());
 
+            // Read from inside a larger buffer: three bytes before it and four after.
+            List<byte> data = new List<byte>(new byte[] { 0xFF, 0xFF, 0xFF });
+            data.AddRange(sent.Serialize());
+            data.AddRange(BitConverter.GetBytes(42));
             RequestMessage read = new RequestMessage();
-            int index = 0;
-            read.Deserialize(sent.Serialize(), ref index);
+            int index = 3;
+            read.Deserialize(data.ToArray(), ref index);
 
             Assert.Equal(Request.UploadSetupData, read.Request);
+            Assert.Equal(42, BitConverter.ToInt32(data.ToArray(), index));
             Assert.Equal(new string[] { "Y", "Ab" }, read.Objects);
             MetrologySetupData readSetup = new MetrologySetupData();
             int setupIndex = 0;
