@@ -152,13 +152,19 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 FramePositionMessage pos = new FramePositionMessage();
                 int index = 0;
                 pos.Deserialize(message.DataAsArray(), ref index);
-                if (frameUpdateDelegates.ContainsKey(pos.Name))
+                // The callbacks are copied under the lock that the calls changing them hold, and
+                // run outside it; the same holds for each callback list below.
+                List<FrameUpdateDelegate> list = new List<FrameUpdateDelegate>();
+                lock (frameUpdateDelegates)
                 {
-                    List<FrameUpdateDelegate> list = frameUpdateDelegates[pos.Name];
-                    foreach (FrameUpdateDelegate del in list)
+                    if (frameUpdateDelegates.ContainsKey(pos.Name))
                     {
-                        del(pos.Name, pos.Position);
+                        list.AddRange(frameUpdateDelegates[pos.Name]);
                     }
+                }
+                foreach (FrameUpdateDelegate del in list)
+                {
+                    del(pos.Name, pos.Position);
                 }
             }
             #endregion
@@ -170,13 +176,17 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 FrameContextMessage con = new FrameContextMessage();
                 int index = 0;
                 con.Deserialize(message.DataAsArray(), ref index);
-                if (frameContextUpdateDelegates.ContainsKey(con.Name))
+                List<FrameContextUpdateDelegate> list = new List<FrameContextUpdateDelegate>();
+                lock (frameContextUpdateDelegates)
                 {
-                    List<FrameContextUpdateDelegate> list = frameContextUpdateDelegates[con.Name];
-                    foreach (FrameContextUpdateDelegate del in list)
+                    if (frameContextUpdateDelegates.ContainsKey(con.Name))
                     {
-                        del(con.Name, con.FrameContext);
+                        list.AddRange(frameContextUpdateDelegates[con.Name]);
                     }
+                }
+                foreach (FrameContextUpdateDelegate del in list)
+                {
+                    del(con.Name, con.FrameContext);
                 }
             }
             #endregion
@@ -188,7 +198,12 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 BundleFinishedMessage bdf = new BundleFinishedMessage();
                 int index = 0;
                 bdf.Deserialize(message.DataAsArray(), ref index);
-                foreach (BundleFinishedDelegate del in bundleFinishedDelegates)
+                List<BundleFinishedDelegate> list;
+                lock (bundleFinishedDelegates)
+                {
+                    list = new List<BundleFinishedDelegate>(bundleFinishedDelegates);
+                }
+                foreach (BundleFinishedDelegate del in list)
                 {
                     del(bdf.Status);
                 }
@@ -202,7 +217,12 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 NumMeasurementPointUpdateMessage pos = new NumMeasurementPointUpdateMessage();
                 int index = 0;
                 pos.Deserialize(message.DataAsArray(), ref index);
-                foreach (FreenetworkCalibrationDelegate del in FreeNetworkCalibrationDelegates)
+                List<FreenetworkCalibrationDelegate> list;
+                lock (FreeNetworkCalibrationDelegates)
+                {
+                    list = new List<FreenetworkCalibrationDelegate>(FreeNetworkCalibrationDelegates);
+                }
+                foreach (FreenetworkCalibrationDelegate del in list)
                 {
                     del(pos.FrameName, pos.MeasurementID);
                 }
@@ -230,13 +250,17 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 iProbeButtonClickMessage iProbtn = new iProbeButtonClickMessage();
                 int index = 0;
                 iProbtn.Deserialize(message.DataAsArray(), ref index);
-                if (iProbeButtonClickDelegates.ContainsKey(iProbtn.FrameName))
+                List<iProbeButtonClickDelegate> list = new List<iProbeButtonClickDelegate>();
+                lock (iProbeButtonClickDelegates)
                 {
-                    List<iProbeButtonClickDelegate> list = iProbeButtonClickDelegates[iProbtn.FrameName];
-                    foreach (iProbeButtonClickDelegate del in list)
+                    if (iProbeButtonClickDelegates.ContainsKey(iProbtn.FrameName))
                     {
-                        del(iProbtn.FrameName, iProbtn.DeviceMessage.Message);
+                        list.AddRange(iProbeButtonClickDelegates[iProbtn.FrameName]);
                     }
+                }
+                foreach (iProbeButtonClickDelegate del in list)
+                {
+                    del(iProbtn.FrameName, iProbtn.DeviceMessage.Message);
                 }
             }
             #endregion
@@ -586,6 +610,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // The registration request is sent on every call, even when the frame already has
             // callbacks. The callback list grows by one each time.
             lock (requestedMessage)
+            lock (iProbeButtonClickDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.RegisteriProbeButtonClick, frameName);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -607,6 +632,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public void UnRegisterForiProbeButtonClick(string frameName, iProbeButtonClickDelegate callback)
         {
             lock (requestedMessage)
+            lock (iProbeButtonClickDelegates)
             {
                 if (iProbeButtonClickDelegates.ContainsKey(frameName))
                 {
@@ -646,6 +672,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // The server registration is sent on every call. Duplicate callbacks are kept and each
             // copy is invoked.
             lock (requestedMessage)
+            lock (frameUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.RegisterForFrameUpdates, frameName);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -668,6 +695,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public void RegisterForFrameUpdates(IEnumerable<string> frameNames, FrameUpdateDelegate callback)
         {
             lock (requestedMessage)
+            lock (frameUpdateDelegates)
             {
                 foreach (string frameName in frameNames)
                 {
@@ -700,6 +728,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public void UnRegisterForFrameUpdates(string frameName, FrameUpdateDelegate callback)
         {
             lock (requestedMessage)
+            lock (frameUpdateDelegates)
             {
                 if (frameUpdateDelegates.ContainsKey(frameName))
                 {
@@ -737,6 +766,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // Drops every local callback for the frame whether or not any were registered, and
             // always sends the unregister request.
             lock (requestedMessage)
+            lock (frameUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameUpdates, frameName);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -756,6 +786,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // One request covers the whole collection, and then each name's callback list is
             // dropped locally.
             lock (requestedMessage)
+            lock (frameUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameUpdates, frameNames);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -775,6 +806,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public void RegisterForCalibrationUpdates(FreenetworkCalibrationDelegate callback)
         {
             lock (requestedMessage)
+            lock (FreeNetworkCalibrationDelegates)
             {
                 // The server request is sent on every call, and each call appends another callback
                 // to the one shared list.
@@ -791,6 +823,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public void RegisterBundleFinishedUpdates(BundleFinishedDelegate callback)
         {
             lock (requestedMessage)
+            lock (bundleFinishedDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.RegisterForBundleFinishedUpdates);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -804,6 +837,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public void UnRegisterForCalibrationUpdates()
         {
             lock (requestedMessage)
+            lock (FreeNetworkCalibrationDelegates)
             {
                 // Clears every calibration callback at once; individual callbacks cannot be
                 // removed.
@@ -819,6 +853,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public void UnRegisterForBundleFinishedUpdates()
         {
             lock (requestedMessage)
+            lock (bundleFinishedDelegates)
             {
                 // Clears every bundle-finished callback at once.
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForBundleFinishedUpdates);
@@ -838,6 +873,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // One request covers all names, sent on every call. Each name then gets the callback
             // appended to its own list.
             lock (requestedMessage)
+            lock (frameContextUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.RegisterForFrameContextUpdates, frameNames);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -865,6 +901,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // Sends one request for the whole collection, then drops every local context callback
             // for each name.
             lock (requestedMessage)
+            lock (frameContextUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameContextUpdates, frameNames);
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());

@@ -115,6 +115,28 @@ namespace PublicInterface.Tests
         }
 
         [Fact]
+        public void FrameUpdatesKeepComingWhileCallbacksAreAddedAndRemoved()
+        {
+            using (StandIn standIn = new StandIn("frame F1 0 0 0 0 0 0"))
+            {
+                standIn.Client.RegisterForFrameUpdates("F1", delegate(string frameName, Transform position) { Thread.Sleep(1); });
+                standIn.RoundTrip();
+                Thread mover = new Thread(delegate() { for (int i = 0; i < 300; i++) { standIn.Type("frame F1 " + i + " 0 0 0 0 0"); } });
+                mover.Start();
+                for (int i = 0; i < 300; i++)
+                {
+                    FrameUpdateDelegate callback = delegate(string frameName, Transform position) { };
+                    standIn.Client.RegisterForFrameUpdates("F1", callback);
+                    standIn.Client.UnRegisterForFrameUpdates("F1", callback);
+                    Thread.Sleep(1);
+                }
+                mover.Join();
+                // A callback list changed while it ran would have closed the connection.
+                Assert.Equal(new string[] { "F1" }, standIn.Client.GetAvailableFrames());
+            }
+        }
+
+        [Fact]
         public void FrameContextUpdatesRunAndTheServerStopsSendingThem()
         {
             using (StandIn standIn = new StandIn("frame F1 0 0 0 0 0 0"))
