@@ -552,21 +552,22 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// <param name="referenceFrame">Name of reference frame.</param>
         private void SetReferenceFrame(string frameName, string referenceFrame, ref ReferenceFrameManager refManager)
         {
-            if (refManager == null)
+            if (refManager == null && referenceFrame != null && referenceFrame != "")
             {
                 refManager = new ReferenceFrameManager();
                 refManager.ReferenceFrameName = referenceFrame;
                 RegisterForFrameUpdates(referenceFrame, refManager.ReferenceFramePositionChanged);
             }
             // An existing mapping always loses its old update subscription before anything else
-            // happens. When the new reference name is null or empty, the method returns at this
-            // point without replacing the dictionary entry.
+            // happens. When the new reference name is null or empty, the mapping is removed and
+            // the method returns at this point.
             if (referenceFrames.ContainsKey(frameName))
             {
                 ReferenceFrameManager manager = referenceFrames[frameName];
                 UnRegisterForFrameUpdates(manager.ReferenceFrameName, manager.ReferenceFramePositionChanged);
                 if (referenceFrame == null || referenceFrame == "")
                 {
+                    referenceFrames.Remove(frameName);
                     return;
                 }
                 referenceFrames[frameName] = refManager;

@@ -85,6 +85,11 @@ namespace PublicInterface.Tests
                 standIn.RoundTrip();
                 Assert.True(double.IsNaN(standIn.Client.GetFramePosition("P2").Tx));
                 Assert.True(double.IsNaN(standIn.Client.GetFramePosition("P3").Tx));
+
+                // Cleared, the reference no longer applies.
+                standIn.Client.SetReferenceFrame("P3", null);
+                Assert.Null(standIn.Client.GetReferenceFrame("P3"));
+                AssertPose(100, 0, 7, 0, 0, 90, standIn.Client.GetFramePosition("P3"));
             }
         }
 
