@@ -50,6 +50,10 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// frame.
         /// </summary>
         private Dictionary<string, ReferenceFrameManager> referenceFrames;
+        /// <summary>
+        /// Name of the frame whose position GetFramePosition waits for, or null.
+        /// </summary>
+        private volatile string requestedFramePosition;
         private List<BundleFinishedDelegate> bundleFinishedDelegates;
 
         #region Events
@@ -166,6 +170,12 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 {
                     del(pos.Name, pos.Position);
                 }
+                // Pushed positions share the reply's code; one is queued only as the reply that
+                // GetFramePosition waits for.
+                if (pos.Name != requestedFramePosition)
+                {
+                    return;
+                }
             }
             #endregion
 
@@ -265,10 +275,15 @@ namespace Ralronix.IST.iGPS.PublicInterface
             }
             #endregion
 
-            // Every incoming message is queued by its type, including the unsolicited updates that
-            // were just dispatched to callbacks above. This is what wakes a request waiting in
-            // GetServerResponse. Queuing happens after the callbacks return, so a slow callback
-            // delays the delivery of any reply behind it.
+            // The other unsolicited updates dispatched to callbacks above are not queued, as no
+            // request waits for them.
+            if (message.Type == 333 || message.Type == 214 || message.Type == 213 || message.Type == 513 || message.Type == 4000)
+            {
+                return;
+            }
+            // Every other incoming message is queued by its type. This is what wakes a request
+            // waiting in GetServerResponse. Queuing happens after the callbacks return, so a slow
+            // callback delays the delivery of any reply behind it.
             lock (receivedMessages)
             {
                 receivedMessages[message.Type].AddMessage(message);
@@ -485,7 +500,8 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.GetFramePosition, frameName);
                 requestedMessage.Add(reqMsg);
-                // Pushed frame updates share the reply's code and are queued too.
+                requestedFramePosition = frameName;
+                // Pushed updates of this frame share the reply's code and are queued too.
                 ClearObsoleteMessage((ushort)MessageTypes.FramePosition);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
@@ -493,6 +509,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
                 FramePositionMessage posMsg = new FramePositionMessage();
                 StreamMessage response = GetServerResponse((ushort)MessageTypes.FramePosition);
+                requestedFramePosition = null;
                 if (response != null)
                 {
                     requestedMessage.Remove(reqMsg);

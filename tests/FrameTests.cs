@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -58,6 +59,21 @@ namespace PublicInterface.Tests
             {
                 Transform pose = standIn.Client.GetFramePosition("F1");
                 Assert.Equal(new double[] { 1, 2, 3, 10, 20, 30 }, new double[] { pose.Tx, pose.Ty, pose.Tz, pose.Rx, pose.Ry, pose.Rz });
+
+                // Another frame's update is pushed while the server holds back the reply (the
+                // stand-in answers under its own lock).
+                standIn.Type("frame F2 7 0 0 0 0 0");
+                standIn.Client.RegisterForFrameUpdates("F2", delegate(string frameName, Transform position) { });
+                standIn.RoundTrip();
+                Thread request = new Thread(delegate() { pose = standIn.Client.GetFramePosition("F1"); });
+                lock (standIn.Server)
+                {
+                    request.Start();
+                    Thread.Sleep(200);
+                    standIn.Type("frame F2 8 0 0 0 0 0");
+                }
+                request.Join();
+                Assert.Equal(1, pose.Tx);
             }
         }
 
@@ -153,15 +169,26 @@ namespace PublicInterface.Tests
                 standIn.RoundTrip();
                 Assert.Equal("F1", received.FrameName);
                 Assert.Equal(FrameStableStatus.Stable, received.Status);
-                standIn.Client.GetServerResponse(FrameContextMessage.TypeId);
-
-                standIn.Client.UnRegisterForFrameContextUpdates(new string[] { "F1" });
-                standIn.RoundTrip();
-                standIn.Type("context F1 Unavailable");
-                standIn.RoundTrip();
+                // No request waits for an update, so none is queued.
                 standIn.Client.RequestTimeout = 250;
                 Assert.Null(standIn.Client.GetServerResponse(FrameContextMessage.TypeId));
             }
+
+            // The server is asked to stop sending them.
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            SurveyorClient client = new SurveyorClient();
+            client.Connect((IPEndPoint)server.LocalEndpoint);
+            client.UnRegisterForFrameContextUpdates(new string[] { "F1" });
+            BinaryReader reader = new BinaryReader(server.AcceptTcpClient().GetStream());
+            Assert.Equal(RequestMessage.TypeId, reader.ReadUInt16());
+            RequestMessage request = new RequestMessage();
+            int index = 0;
+            request.Deserialize(reader.ReadBytes(reader.ReadInt32()), ref index);
+            Assert.Equal(Request.UnRegisterForFrameContextUpdates, request.Request);
+            Assert.Equal(new string[] { "F1" }, request.Objects);
+            client.Disconnect();
+            server.Stop();
         }
 
         [Fact]
