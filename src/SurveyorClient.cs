@@ -944,6 +944,8 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.CheckIGpsHealth);
                 requestedMessage.Add(reqMsg);
+                // A late reply to an earlier health check that timed out is dropped first.
+                ClearObsoleteMessage((ushort)MessageTypes.HealthStatus);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
@@ -977,6 +979,8 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.CheckIGpsTransmittersHealth);
                 requestedMessage.Add(reqMsg);
+                // A late reply to an earlier health check that timed out is dropped first.
+                ClearObsoleteMessage((ushort)MessageTypes.HealthStatus);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);
@@ -1009,6 +1013,8 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.CheckIGpsMonumentsHealth);
                 requestedMessage.Add(reqMsg);
+                // A late reply to an earlier health check that timed out is dropped first.
+                ClearObsoleteMessage((ushort)MessageTypes.HealthStatus);
 
                 StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
                 tcpConnection.Send(msg);

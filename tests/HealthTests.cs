@@ -34,6 +34,17 @@ namespace PublicInterface.Tests
                 Assert.True(standIn.Client.CheckIGpsMonumentsHealth());
                 Assert.True(standIn.Client.CheckFrameHealth("F1"));
                 Assert.False(standIn.Client.CheckFrameHealth("F2"));
+
+                // A check times out while the server holds back its reply (the stand-in answers
+                // under its own lock); the next check does not take that late reply.
+                standIn.Client.RequestTimeout = 250;
+                lock (standIn.Server)
+                {
+                    Assert.False(standIn.Client.CheckIGpsTransmittersHealth());
+                }
+                standIn.RoundTrip();
+                standIn.Type("health false false false");
+                Assert.False(standIn.Client.CheckIGpsHealth());
             }
         }
 
