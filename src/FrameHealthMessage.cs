@@ -155,12 +155,8 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             this.name = ObjectSerializer.DeserializeString(data, ref index);
             Int32 detectorsCount = ObjectSerializer.DeserializeInt32(data, ref index);
-            // Existing detectors are cleared only when the incoming count is positive; a count of
-            // zero keeps the old entries.
-            if (detectorsCount > 0)
-            {
-                this.detectors.Clear();
-            }
+            // Existing detectors are cleared, so a count of zero leaves none.
+            this.detectors.Clear();
             for (int i = 0; i < detectorsCount; ++i)
             {
                 DetectorHealthMessage detector = new DetectorHealthMessage();
