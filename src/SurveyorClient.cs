@@ -2223,9 +2223,9 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// </summary>
         public List<RequestMessage> LostRequestedMessage
         {
-            // Returns a snapshot taken without the request lock. Later changes to the pending list
-            // do not affect the copy.
-            get { return new List<RequestMessage>(requestedMessage); }
+            // Returns a snapshot taken under the request lock, so it waits for a request in
+            // flight. Later changes to the pending list do not affect the copy.
+            get { lock (requestedMessage) { return new List<RequestMessage>(requestedMessage); } }
         }
 
         /// <summary>
