@@ -158,15 +158,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 pos.Deserialize(message.DataAsArray(), ref index);
                 // The callbacks are copied under the lock that the calls changing them hold, and
                 // run outside it; the same holds for each callback list below.
-                List<FrameUpdateDelegate> list = new List<FrameUpdateDelegate>();
-                lock (frameUpdateDelegates)
-                {
-                    if (frameUpdateDelegates.ContainsKey(pos.Name))
-                    {
-                        list.AddRange(frameUpdateDelegates[pos.Name]);
-                    }
-                }
-                foreach (FrameUpdateDelegate del in list)
+                foreach (FrameUpdateDelegate del in GetCallbacks(frameUpdateDelegates, pos.Name))
                 {
                     del(pos.Name, pos.Position);
                 }
@@ -186,15 +178,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 FrameContextMessage con = new FrameContextMessage();
                 int index = 0;
                 con.Deserialize(message.DataAsArray(), ref index);
-                List<FrameContextUpdateDelegate> list = new List<FrameContextUpdateDelegate>();
-                lock (frameContextUpdateDelegates)
-                {
-                    if (frameContextUpdateDelegates.ContainsKey(con.Name))
-                    {
-                        list.AddRange(frameContextUpdateDelegates[con.Name]);
-                    }
-                }
-                foreach (FrameContextUpdateDelegate del in list)
+                foreach (FrameContextUpdateDelegate del in GetCallbacks(frameContextUpdateDelegates, con.Name))
                 {
                     del(con.Name, con.FrameContext);
                 }
@@ -260,15 +244,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 iProbeButtonClickMessage iProbtn = new iProbeButtonClickMessage();
                 int index = 0;
                 iProbtn.Deserialize(message.DataAsArray(), ref index);
-                List<iProbeButtonClickDelegate> list = new List<iProbeButtonClickDelegate>();
-                lock (iProbeButtonClickDelegates)
-                {
-                    if (iProbeButtonClickDelegates.ContainsKey(iProbtn.FrameName))
-                    {
-                        list.AddRange(iProbeButtonClickDelegates[iProbtn.FrameName]);
-                    }
-                }
-                foreach (iProbeButtonClickDelegate del in list)
+                foreach (iProbeButtonClickDelegate del in GetCallbacks(iProbeButtonClickDelegates, iProbtn.FrameName))
                 {
                     del(iProbtn.FrameName, iProbtn.DeviceMessage.Message);
                 }
@@ -288,6 +264,22 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 receivedMessages[message.Type].AddMessage(message);
             }
+        }
+
+        /// <summary>
+        /// Copies a frame's callbacks under the lock that the calls changing them hold.
+        /// </summary>
+        private static List<T> GetCallbacks<T>(Dictionary<string, List<T>> callbacks, string frameName)
+        {
+            List<T> list = new List<T>();
+            lock (callbacks)
+            {
+                if (callbacks.ContainsKey(frameName))
+                {
+                    list.AddRange(callbacks[frameName]);
+                }
+            }
+            return list;
         }
 
         /// <summary>
