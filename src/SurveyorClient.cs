@@ -133,8 +133,8 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// <summary>
         /// Runs for each message received on the connection, on whatever thread the connection
         /// raises it from. A queue is created on the first message of a new type so the queuing
-        /// step at the end can always index by type. The known update types are first passed to
-        /// registered callbacks and then queued like any other message.
+        /// step at the end can always index by type. The known update types are passed to
+        /// registered callbacks and not queued, but for a position GetFramePosition waits for.
         /// </summary>
         private void tcpConnection_MessageReceivedEvent(TcpConnection connection, StreamMessage message)
         {
