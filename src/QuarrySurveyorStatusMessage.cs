@@ -12,7 +12,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
         public ushort Type
         {
-            get { return 302; }
+            get { return TypeId; }
         }
         public QuarrySurveyorStatusMessage()
         {

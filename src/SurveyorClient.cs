@@ -151,7 +151,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // Check if it is an unrequested message update
             #region iGps FrameName data
             // 3 FramePostionMessage Code
-            if (message.Type == 3)
+            if (message.Type == FramePositionMessage.TypeId)
             {
                 FramePositionMessage pos = new FramePositionMessage();
                 int index = 0;
@@ -173,7 +173,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
             #region iGps FrameContext data
             // 333 FrameContextMessage Code
-            else if (message.Type == 333)
+            else if (message.Type == FrameContextMessage.TypeId)
             {
                 FrameContextMessage con = new FrameContextMessage();
                 int index = 0;
@@ -187,7 +187,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
             #region iGps Bundle Finished data
             // 214 BundleFinishedMessage Code
-            else if (message.Type == 214)
+            else if (message.Type == BundleFinishedMessage.TypeId)
             {
                 BundleFinishedMessage bdf = new BundleFinishedMessage();
                 int index = 0;
@@ -206,7 +206,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
             #region iGps FreeNetwork Data
             // 213 NumMeasurementPointUpdateMessage Code
-            else if (message.Type == 213)
+            else if (message.Type == NumMeasurementPointUpdateMessage.TypeId)
             {               
                 NumMeasurementPointUpdateMessage pos = new NumMeasurementPointUpdateMessage();
                 int index = 0;
@@ -225,7 +225,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
             #region iGps SurveyorServer Running data
             // 513 iGpsSuveyor Server Running State
-            else if (message.Type == 513)
+            else if (message.Type == SurveyorRunningStatusMessage.TypeId)
             {
                 int index = 0;
                 SurveyorRunningStatusMessage stat = new SurveyorRunningStatusMessage();
@@ -239,7 +239,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
             #region iProbe ButtonClickMessages
             //4000 iProbeButtonClickMessage Code
-            else if (message.Type == 4000)
+            else if (message.Type == iProbeButtonClickMessage.TypeId)
             {
                 iProbeButtonClickMessage iProbtn = new iProbeButtonClickMessage();
                 int index = 0;
@@ -253,7 +253,9 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
             // The other unsolicited updates dispatched to callbacks above are not queued, as no
             // request waits for them.
-            if (message.Type == 333 || message.Type == 214 || message.Type == 213 || message.Type == 513 || message.Type == 4000)
+            if (message.Type == FrameContextMessage.TypeId || message.Type == BundleFinishedMessage.TypeId ||
+                message.Type == NumMeasurementPointUpdateMessage.TypeId ||
+                message.Type == SurveyorRunningStatusMessage.TypeId || message.Type == iProbeButtonClickMessage.TypeId)
             {
                 return;
             }
@@ -450,7 +452,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetAvailableFrames);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 AvailableFramesMessage framesMsg = new AvailableFramesMessage();
@@ -496,7 +498,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 // Pushed updates of this frame share the reply's code and are queued too.
                 ClearObsoleteMessage((ushort)MessageTypes.FramePosition);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 FramePositionMessage posMsg = new FramePositionMessage();
@@ -623,7 +625,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             lock (iProbeButtonClickDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.RegisteriProbeButtonClick, frameName);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 if (!iProbeButtonClickDelegates.ContainsKey(frameName))
@@ -655,7 +657,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                         if (list.Count == 1)
                         {
                             RequestMessage reqMsg = new RequestMessage(Request.UnRegisteriProbeButtonClick, frameName);
-                            StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                            StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                             tcpConnection.Send(msg);
                             publicInterfaceLog.Info("UnRegisterForiProbeButtonClick: Command sent to server.");
                             iProbeButtonClickDelegates.Remove(frameName);
@@ -685,7 +687,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             lock (frameUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.RegisterForFrameUpdates, frameName);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 if (!frameUpdateDelegates.ContainsKey(frameName))
@@ -715,7 +717,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                         // is sent for each name that has no local callback list yet, so a call
                         // with two new names sends it twice.
                         RequestMessage reqMsg = new RequestMessage(Request.RegisterForFrameUpdates, frameNames);
-                        StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                        StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                         tcpConnection.Send(msg);
                         publicInterfaceLog.Info("RegisterForFrameUpdates: Command sent to server.");
                         frameUpdateDelegates[frameName] = new List<FrameUpdateDelegate>();
@@ -750,7 +752,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                         if (list.Count == 1)
                         {
                             RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameUpdates, frameName);
-                            StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                            StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                             tcpConnection.Send(msg);
                             publicInterfaceLog.Info("UnRegisterForFrameUpdates: Command sent to server.");
                             frameUpdateDelegates.Remove(frameName);
@@ -779,7 +781,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             lock (frameUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameUpdates, frameName);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 publicInterfaceLog.Info("UnRegisterForFrameUpdates old version: Command sent to server.");
                 frameUpdateDelegates.Remove(frameName);
@@ -799,7 +801,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             lock (frameUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameUpdates, frameNames);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 publicInterfaceLog.Info("UnRegisterForFrameUpdates batch version: Command sent to server.");
                 foreach (string frameName in frameNames)
@@ -821,7 +823,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 // The server request is sent on every call, and each call appends another callback
                 // to the one shared list.
                 RequestMessage reqMsg = new RequestMessage(Request.RegisterForCalibrationUpdates);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 FreeNetworkCalibrationDelegates.Add(callback);
             }
@@ -836,7 +838,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             lock (bundleFinishedDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.RegisterForBundleFinishedUpdates);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 bundleFinishedDelegates.Add(callback);
             }
@@ -852,7 +854,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 // Clears every calibration callback at once; individual callbacks cannot be
                 // removed.
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForCalibrationUpdates);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 FreeNetworkCalibrationDelegates.Clear();
             }
@@ -867,7 +869,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 // Clears every bundle-finished callback at once.
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForBundleFinishedUpdates);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 bundleFinishedDelegates.Clear();
             }
@@ -886,7 +888,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             lock (frameContextUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.RegisterForFrameContextUpdates, frameNames);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 publicInterfaceLog.Info("RegisterForFrameContextUpdates: Command sent to server.");
                 foreach(string frameName in frameNames)
@@ -914,7 +916,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             lock (frameContextUpdateDelegates)
             {
                 RequestMessage reqMsg = new RequestMessage(Request.UnRegisterForFrameContextUpdates, frameNames);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
                 publicInterfaceLog.Info("UnRegisterForFrameContextUpdates: Command sent to server.");
                 foreach (string frameName in frameNames)
@@ -939,7 +941,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 // A late reply to an earlier health check that timed out is dropped first.
                 ClearObsoleteMessage((ushort)MessageTypes.HealthStatus);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 HealthStatusMessage healthMsg = new HealthStatusMessage();
@@ -974,7 +976,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 // A late reply to an earlier health check that timed out is dropped first.
                 ClearObsoleteMessage((ushort)MessageTypes.HealthStatus);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 HealthStatusMessage healthMsg = new HealthStatusMessage();
@@ -1008,7 +1010,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 // A late reply to an earlier health check that timed out is dropped first.
                 ClearObsoleteMessage((ushort)MessageTypes.HealthStatus);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 HealthStatusMessage healthMsg = new HealthStatusMessage();
@@ -1040,7 +1042,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.CheckFrameHealth, frameName);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 FrameHealthStatusMessage healthMsg = new FrameHealthStatusMessage();
@@ -1070,7 +1072,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.GetDetectorHealth, detectorName);
                 requestedMessage.Add(reqMsg);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 DetectorHealthMessage healthMsg = new DetectorHealthMessage();
@@ -1101,7 +1103,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetFrameHealth, frameName);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 FrameHealthMessage healthMsg = new FrameHealthMessage();
@@ -1136,7 +1138,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetTransmitterHealth, transmitterName);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 TransmitterHealthMessage healthMsg = new TransmitterHealthMessage();
@@ -1166,7 +1168,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetMonumentHealth, monumentName);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 MonumentHealthMessage healthMsg = new MonumentHealthMessage();
@@ -1197,7 +1199,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetFramesHealth, new string[] {});
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 FramesHealthMessage healthMsg = new FramesHealthMessage();
@@ -1233,7 +1235,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetTransmittersHealth, new string[] { });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 TransmittersHealthMessage healthMsg = new TransmittersHealthMessage();
@@ -1263,7 +1265,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetMonumentsHealth, new string[] { });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 MonumentsHealthMessage healthMsg = new MonumentsHealthMessage();
@@ -1293,7 +1295,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetGpsNetworkHealth, new string[] { });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 GpsNetworkHealthMessage healthMsg = new GpsNetworkHealthMessage();
@@ -1322,7 +1324,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.GetDetectorTransmittersHealth, detectorName);
                 requestedMessage.Add(reqMsg);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 TransmitterPairsHealthMessage healthMsg = new TransmitterPairsHealthMessage();
@@ -1351,7 +1353,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.GetDetectorsTransmittersHealth, new string[] { });
                 requestedMessage.Add(reqMsg);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 DetectorsTransmittersHealthMessage healthMsg = new DetectorsTransmittersHealthMessage();
@@ -1382,7 +1384,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.GetMonumentTransmittersHealth, detectorName);
                 requestedMessage.Add(reqMsg);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 TransmitterPairsHealthMessage healthMsg = new TransmitterPairsHealthMessage();
@@ -1412,7 +1414,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             {
                 RequestMessage reqMsg = new RequestMessage(Request.GetMonumentsTransmittersHealth, new string[] { });
                 requestedMessage.Add(reqMsg);
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 DetectorsTransmittersHealthMessage healthMsg = new DetectorsTransmittersHealthMessage();
@@ -1443,7 +1445,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.CompleteStatusData);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 MetrologyStatusDataAllMessage healthMsg = new MetrologyStatusDataAllMessage();
@@ -1473,7 +1475,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.QuarrySurveyorStatus);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 QuarrySurveyorStatusMessage healthMsg = new QuarrySurveyorStatusMessage();
@@ -1500,7 +1502,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetFrameByDescriptionID, frameName);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 GetFrameByDescriptionIDMessage refFramesMsg = new GetFrameByDescriptionIDMessage();
@@ -1528,7 +1530,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetBundlePointsStatus);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 BundlePointsStatusMessage bundlePointsStatus = new BundlePointsStatusMessage();
@@ -1556,7 +1558,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.GetBundleStatus);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 BundleStatusMessage bundleStatus = new BundleStatusMessage();
@@ -1582,7 +1584,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.StartBundle, new string[]{alltransmitter ? "true" : "false"});
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 StartBundleMessage startBundle = new StartBundleMessage();
@@ -1608,7 +1610,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.ResetBundle);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 ResetBundleMessage resetBundle = new ResetBundleMessage();
@@ -1635,7 +1637,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.StartCollectingData, new string[]{MeasurementID.ToString()});
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 StartCollectingDataMessage startCollectingData = new StartCollectingDataMessage();
@@ -1661,7 +1663,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.StopCollectingData);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 StopCollectingDataMessage stopCollectingData = new StopCollectingDataMessage();
@@ -1689,7 +1691,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.AddMeasurementPoint, new string[] { MeasurementID.ToString(), framename });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 AddMeasurementPointMessage addMeasurementPoint = new AddMeasurementPointMessage();
@@ -1717,7 +1719,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.RemoveMeasurementByMeasurementID, new string[] { measurementID.ToString(), framename });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 SuccessOrFailureMessage removeMeasurementByMeasurementID = new SuccessOrFailureMessage();
@@ -1746,7 +1748,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.RemoveMeasurementByIndex, new string[] { indexToRemove.ToString(), framename });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 SuccessOrFailureMessage removeMeasurementByIndex = new SuccessOrFailureMessage();
@@ -1772,7 +1774,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.AddDefaultCoordRefForAllTransmitters);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 SuccessOrFailureMessage addDefaultCoordRefForAllTransmitter = new SuccessOrFailureMessage();
@@ -1799,7 +1801,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.SetBundleFrameReference, new string[] { MeasurementID.ToString(), framename });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 SetBundleFrameReferenceMessage setBundleFrameReference = new SetBundleFrameReferenceMessage();
@@ -1826,7 +1828,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.SetBundleFrameReference, new string[] { TxName });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 SetBundleFrameReferenceMessage setBundleFrameReference = new SetBundleFrameReferenceMessage();
@@ -1852,7 +1854,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.LoadBundleData, new string[] { "" });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 StreamMessage response = GetServerResponse((ushort)MessageTypes.LoadBundledDataMessage);
@@ -1878,7 +1880,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.SaveBundleData, new string[] { "" });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 StreamMessage response = GetServerResponse((ushort)MessageTypes.SaveBundledDataMessage);
@@ -1903,7 +1905,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.SetServerSetting, new string[] { ownerName, settingName, newValue });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 SuccessOrFailureMessage messageRet = new SuccessOrFailureMessage();
@@ -1936,7 +1938,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                                                                                               pos.Rx.ToString(),pos.Ry.ToString(),pos.Rz.ToString()});
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 AddMonumentMessage addMonument = new AddMonumentMessage();
@@ -1964,7 +1966,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.RemoveMonument, new string[] { MonumentName });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 RemoveMonumentMessage removeMonument = new RemoveMonumentMessage();
@@ -1991,7 +1993,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.StartMetrologyServer);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 StartMetrologyServerMessage startSurveyor = new StartMetrologyServerMessage();
@@ -2019,7 +2021,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.StopMetrologyServer);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 StopMetrologyServerMessage stopSurveyor = new StopMetrologyServerMessage();
@@ -2047,7 +2049,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.CompleteSetupData);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 CompleteSetupDataMessage healthMsg = new CompleteSetupDataMessage();
@@ -2087,7 +2089,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 // list and no reply is awaited, so the method returns as soon as the data is sent.
                 RequestMessage reqMsg = new RequestMessage(Request.UploadSetupData,new string[] {restart},setupData.Serialize());
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
             }
             return null;
@@ -2102,7 +2104,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.ThetaPairStatus);
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 ThetaPairStatusMessage healthMsg = new ThetaPairStatusMessage();
@@ -2130,7 +2132,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.ThetaPairStatusData,new string[] { requestID.ToString()});
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 ThetaPairStatusDataMessage healthMsg = new ThetaPairStatusDataMessage();
@@ -2158,7 +2160,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.SetCurrentThreshold,new string[] {threshold.ToString()});
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 SetCurrentThresholdMessage healthMsg = new SetCurrentThresholdMessage();
@@ -2191,7 +2193,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 RequestMessage reqMsg = new RequestMessage(Request.SetiProbeLED, new string[] { frameName, millisecondsOn.ToString() });
                 requestedMessage.Add(reqMsg);
 
-                StreamMessage msg = new StreamMessage(1, reqMsg.Serialize());
+                StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
 
                 SuccessOrFailureMessage healthMsg = new SuccessOrFailureMessage();
