@@ -36,7 +36,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
         private IFreeNetworkPointBundleStatus ConvertFreeNetworkPointToInterface(FreeNetworkPointStatus fi)
         {
-            return (IFreeNetworkPointBundleStatus)fi;
+            return fi;
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         #region Properties
         private IFreeNetworkTransmitterBundleStatus ConvertFreeNetworkTxToInterface(FreeNetworkTxStatus fi)
         {
-            return (IFreeNetworkTransmitterBundleStatus)fi;
+            return fi;
         }
         /// <summary>
         /// Each call builds a new converted read-only copy of the list.

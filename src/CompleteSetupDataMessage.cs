@@ -28,9 +28,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         }
         public byte[] Serialize()
         {
-            List<byte> data = new List<byte>();
-            data.AddRange(((MetrologySetupData)_setupData).Serialize());
-            return data.ToArray();
+            return ((MetrologySetupData)_setupData).Serialize();
         }
         public void Deserialize(byte[] data, ref int index)
         {

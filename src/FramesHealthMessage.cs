@@ -41,7 +41,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
         private IFrameInformation ConvertFrameInformationToInterface(FrameInformation fi)
         {
-            return fi as IFrameInformation;
+            return fi;
         }
         /// <summary>
         /// Builds a new read-only list on every call, so callers cannot change the frames held

@@ -45,9 +45,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         #region ISerializable interface
         public byte[] Serialize()
         {
-            List<byte> returnList = new List<byte>();
-            returnList.AddRange(_setupData.Serialize());
-            return returnList.ToArray();
+            return _setupData.Serialize();
         }
 
         public void Deserialize(byte[] data, ref int index)

@@ -108,7 +108,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         }
         private ITransmitterHealth TransmitterMessageToInterfaceConverter(TransmitterHealthMessage msg)
         {
-            return (ITransmitterHealth)msg;
+            return msg;
         }
         #endregion
 

@@ -28,8 +28,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// </summary>
         public byte[] Serialize()
         {
-            List<byte> data = new List<byte>();
-            return data.ToArray();
+            return new byte[0];
         }
 
         /// <summary>

@@ -47,8 +47,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         public byte[] Serialize()
         {
             // The message carries no payload; its type id alone is the command.
-            List<Byte> bytes = new List<Byte>();
-            return bytes.ToArray();
+            return new byte[0];
         }
         /// <summary>
         /// Deserializes the specified data.

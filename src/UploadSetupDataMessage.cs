@@ -72,11 +72,9 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// <returns></returns>
         public byte[] Serialize()
         {
-            List<Byte> bytes = new List<Byte>();
             // The payload is exactly the setup data's own bytes, with no count or header around
             // them.
-            bytes.AddRange(((MetrologySetupData)this._setupData).Serialize());
-            return bytes.ToArray();
+            return ((MetrologySetupData)this._setupData).Serialize();
         }
         /// <summary>
         /// Deserializes the specified data.

@@ -51,9 +51,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         #region ISerializable interface
         public byte[] Serialize()
         {
-            List<byte> returnList = new List<byte>();
-            returnList.AddRange(deviceMessage.Serialize());
-            return returnList.ToArray();
+            return deviceMessage.Serialize();
         }
 
         /// <summary>
