@@ -97,7 +97,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             public const UInt16 TypeId = 20;
             private int _outToleranceNumber;
             private int _inToleranceNumber;
-            private double _errorEMS;
+            private double _errorRMS;
             private bool _calibrated;
             private double _calibrationError;
             private string _name=string.Empty;
@@ -110,16 +110,13 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
             }
 
-            /// <summary>
-            /// The errorRMS value is stored in _errorEMS and returned by ErrorRMS.
-            /// </summary>
             public FreeNetworkTxStatus(string name, Transform pos, int outTolerance, int inTolerance, double errorRMS, bool calibrated, double calibrationError)
             {
                 _name = name;
                 _position = pos;
                 _outToleranceNumber = outTolerance;
                 _inToleranceNumber = inTolerance;
-                _errorEMS = errorRMS;
+                _errorRMS = errorRMS;
                 _calibrated = calibrated;
                 _calibrationError = calibrationError;
             }
@@ -150,7 +147,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             }
             public double ErrorRMS
             {
-                get { return _errorEMS; }
+                get { return _errorRMS; }
             }
             public bool Calibrated
             {
@@ -172,7 +169,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 bytes.AddRange(ObjectSerializer.Serialize(_position));
                 bytes.AddRange(ObjectSerializer.Serialize(_outToleranceNumber));
                 bytes.AddRange(ObjectSerializer.Serialize(_inToleranceNumber));
-                bytes.AddRange(ObjectSerializer.Serialize(_errorEMS));
+                bytes.AddRange(ObjectSerializer.Serialize(_errorRMS));
                 bytes.AddRange(ObjectSerializer.Serialize(_calibrated));
                 bytes.AddRange(ObjectSerializer.Serialize(_calibrationError));
 
@@ -185,7 +182,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 _position = ObjectSerializer.DeserializePosition3D(data, ref index);
                 _outToleranceNumber = ObjectSerializer.DeserializeInt32(data, ref index);
                 _inToleranceNumber = ObjectSerializer.DeserializeInt32(data, ref index);
-                _errorEMS = ObjectSerializer.DeserializeDouble(data, ref index);
+                _errorRMS = ObjectSerializer.DeserializeDouble(data, ref index);
                 _calibrated = ObjectSerializer.DeserializeBoolean(data, ref index);
                 _calibrationError = ObjectSerializer.DeserializeDouble(data, ref index);
             }

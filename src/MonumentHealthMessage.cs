@@ -40,7 +40,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// </summary>
         /// <param name="name">The name.</param>
         /// <param name="position">The position.</param>
-        /// <param name="error">The EMS error.</param>
+        /// <param name="error">The RMS error.</param>
         /// <param name="visibleTransmitters">The visible transmitters.</param>
         /// <param name="status">The status.</param>
         public MonumentHealthMessage(string name, Transform position, double error, IEnumerable<TransmitterHealthMessage> visibleTransmitters, MonumentStatus status)
