@@ -12,7 +12,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
     {
         #region Declarations
         public const ushort TypeId = 100;
-        IMetrologyDeviceStatus _setupData;
+        IMetrologyDeviceStatus _statusData;
         #endregion //Declarations
 
         #region ISerializableMessage interface
@@ -25,32 +25,32 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// </summary>
         public MetrologyStatusDataAllMessage()
         {
-            _setupData = new MetrologyStatusData();
+            _statusData = new MetrologyStatusData();
         }
         /// <summary>
         /// The given status is kept as is, not copied; null makes Serialize and Deserialize fail.
         /// </summary>
         public MetrologyStatusDataAllMessage(IMetrologyDeviceStatus mData)
         {
-            _setupData = mData;
+            _statusData = mData;
         }
 
         #region IStatusDataAll Interface
         public IMetrologyDeviceStatus StatusData
         {
-            get { return _setupData; }
+            get { return _statusData; }
         }
         #endregion //IStatusDataAll Interface
 
         #region ISerializable interface
         public byte[] Serialize()
         {
-            return _setupData.Serialize();
+            return _statusData.Serialize();
         }
 
         public void Deserialize(byte[] data, ref int index)
         {
-            _setupData.Deserialize(data, ref index);
+            _statusData.Deserialize(data, ref index);
         }
         #endregion ISerializable interface
 

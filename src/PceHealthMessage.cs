@@ -11,7 +11,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
     {
         private string name;
         private PCEStatus status;
-        private int agenteId;
+        private int agentId;
         private PCEType type;
         private int detectorMuxIndex;
         private int pceActiveIndex;
@@ -23,18 +23,18 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             this.name = string.Empty;
             this.status = PCEStatus.Connected;
-            this.agenteId = -1;
+            this.agentId = -1;
             this.type = PCEType.Iota;
             this.detectorMuxIndex = -1;
             this.pceActiveIndex = -1;
             this.detectors = new List<IDetectorHealth>();
         }
 
-        public PceHealthMessage(string name, PCEStatus status, int agenteId, PCEType type, int detectorMuxIndex, int pceActiveIndex, IEnumerable<IDetectorHealth> detectors)
+        public PceHealthMessage(string name, PCEStatus status, int agentId, PCEType type, int detectorMuxIndex, int pceActiveIndex, IEnumerable<IDetectorHealth> detectors)
         {
             this.name = name;
             this.status = status;
-            this.agenteId = agenteId;
+            this.agentId = agentId;
             this.type = type;
             this.detectorMuxIndex = detectorMuxIndex;
             this.pceActiveIndex = pceActiveIndex;
@@ -60,7 +60,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
 
         public int AgentID
         {
-            get { return this.agenteId; }
+            get { return this.agentId; }
         }
 
         public PCEType PCEType
@@ -93,7 +93,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             List<byte> data = new List<byte>();
             data.AddRange(ObjectSerializer.Serialize(this.name));
             data.AddRange(ObjectSerializer.Serialize((int)this.status));
-            data.AddRange(ObjectSerializer.Serialize(this.agenteId));
+            data.AddRange(ObjectSerializer.Serialize(this.agentId));
             data.AddRange(ObjectSerializer.Serialize((int)this.type));
             data.AddRange(ObjectSerializer.Serialize(this.detectorMuxIndex));
             data.AddRange(ObjectSerializer.Serialize(this.pceActiveIndex));
@@ -108,7 +108,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
             this.detectors.Clear();
             this.name = ObjectSerializer.DeserializeString(data, ref index);
             this.status = (PCEStatus)ObjectSerializer.DeserializeInt32(data, ref index);
-            this.agenteId = ObjectSerializer.DeserializeInt32(data, ref index);
+            this.agentId = ObjectSerializer.DeserializeInt32(data, ref index);
             this.type = (PCEType)ObjectSerializer.DeserializeInt32(data, ref index);
             this.detectorMuxIndex = ObjectSerializer.DeserializeInt32(data, ref index);
             this.pceActiveIndex = ObjectSerializer.DeserializeInt32(data, ref index);
