@@ -17,9 +17,9 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             this._Frames = new List<string>();
         }
-        public GetFrameByDescriptionIDMessage(IEnumerable<string> _Frames)
+        public GetFrameByDescriptionIDMessage(IEnumerable<string> frames)
         {
-            this._Frames = new List<string>(_Frames);
+            this._Frames = new List<string>(frames);
         }
 
         public ushort Type
@@ -36,25 +36,25 @@ namespace Ralronix.IST.iGPS.PublicInterface
         {
             List<byte> data = new List<byte>();
             data.AddRange(BitConverter.GetBytes(this._Frames.Count));
-            foreach (string FrameName in this._Frames)
+            foreach (string frameName in this._Frames)
             {
-                byte[] data1 = System.Text.Encoding.Unicode.GetBytes(FrameName);
-                data.AddRange(BitConverter.GetBytes(data1.Length));
-                data.AddRange(data1);
+                byte[] nameBytes = System.Text.Encoding.Unicode.GetBytes(frameName);
+                data.AddRange(BitConverter.GetBytes(nameBytes.Length));
+                data.AddRange(nameBytes);
             }
             return data.ToArray();
         }
 
         public void Deserialize(byte[] data, ref int index)
         {
-            int tstringLength = BitConverter.ToInt32(data, index);
+            int framesCount = BitConverter.ToInt32(data, index);
             index += 4;
-            for (int i = 0; i < tstringLength; i++)
+            for (int i = 0; i < framesCount; i++)
             {
-                int snub = BitConverter.ToInt32(data, index);
+                int strLength = BitConverter.ToInt32(data, index);
                 index += 4;
-                this._Frames.Add(System.Text.Encoding.Unicode.GetString(data, index, snub));
-                index += snub;
+                this._Frames.Add(System.Text.Encoding.Unicode.GetString(data, index, strLength));
+                index += strLength;
             }
         }
     }

@@ -133,43 +133,43 @@ namespace Ralronix.IST.iGPS.PublicInterface
             this.stableMonuments = ObjectSerializer.DeserializeInt32(data, ref index);
             this.totalMonuments = ObjectSerializer.DeserializeInt32(data, ref index);
             this.calibratedTransmitters = ObjectSerializer.DeserializeInt32(data, ref index);
-            int possibleAgents = ObjectSerializer.DeserializeInt32(data, ref index);
-            for (int i = 0; i < possibleAgents; i++)
+            int count = ObjectSerializer.DeserializeInt32(data, ref index);
+            for (int i = 0; i < count; i++)
                 this.activeAgentIds.Add(ObjectSerializer.DeserializeInt32(data, ref index));
-            possibleAgents = ObjectSerializer.DeserializeInt32(data, ref index);
-            for (int i = 0; i < possibleAgents; i++)
+            count = ObjectSerializer.DeserializeInt32(data, ref index);
+            for (int i = 0; i < count; i++)
             {
-                FrameHealthMessage fram = new FrameHealthMessage();
-                fram.Deserialize(data, ref index);
-                this.frames.Add(fram);
+                FrameHealthMessage frame = new FrameHealthMessage();
+                frame.Deserialize(data, ref index);
+                this.frames.Add(frame);
             }
-            possibleAgents = ObjectSerializer.DeserializeInt32(data, ref index);
-            for (int i = 0; i < possibleAgents; i++)
+            count = ObjectSerializer.DeserializeInt32(data, ref index);
+            for (int i = 0; i < count; i++)
             {
                 TransmitterHealthMessage trans = new TransmitterHealthMessage();
                 trans.Deserialize(data, ref index);
                 this.transmitters.Add(trans);
             }
-            possibleAgents = ObjectSerializer.DeserializeInt32(data, ref index);
-            for (int i = 0; i < possibleAgents; i++)
+            count = ObjectSerializer.DeserializeInt32(data, ref index);
+            for (int i = 0; i < count; i++)
             {
                 PceHealthMessage pce = new PceHealthMessage();
                 pce.Deserialize(data, ref index);
                 this.pces.Add(pce);
             }
-            possibleAgents = ObjectSerializer.DeserializeInt32(data, ref index);
-            for (int i = 0; i < possibleAgents; i++)
+            count = ObjectSerializer.DeserializeInt32(data, ref index);
+            for (int i = 0; i < count; i++)
             {
                 DetectorHealthMessage det = new DetectorHealthMessage();
                 det.Deserialize(data, ref index);
                 this.detectors.Add(det);
             }
-            possibleAgents = ObjectSerializer.DeserializeInt32(data, ref index);
-            for (int i = 0; i < possibleAgents; i++)
+            count = ObjectSerializer.DeserializeInt32(data, ref index);
+            for (int i = 0; i < count; i++)
             {
-                MonumentHealthMessage com = new MonumentHealthMessage();
-                com.Deserialize(data, ref index);
-                this.monuments.Add(com);
+                MonumentHealthMessage monument = new MonumentHealthMessage();
+                monument.Deserialize(data, ref index);
+                this.monuments.Add(monument);
             }
         }
         #endregion

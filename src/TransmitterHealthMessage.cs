@@ -101,15 +101,15 @@ namespace Ralronix.IST.iGPS.PublicInterface
             this.name = ObjectSerializer.DeserializeString(data, ref index);
             this.position = ObjectSerializer.DeserializePosition3D(data, ref index);
             this.error = ObjectSerializer.DeserializeDouble(data, ref index);
-            int visM = ObjectSerializer.DeserializeInt32(data, ref index);
-            for (int i = 0; i < visM; i++)
+            int monumentsCount = ObjectSerializer.DeserializeInt32(data, ref index);
+            for (int i = 0; i < monumentsCount; i++)
                 this.visibleMonuments.Add(ObjectSerializer.DeserializeString(data, ref index));
             int dets = ObjectSerializer.DeserializeInt32(data, ref index);
             for (int j = 0; j < dets; j++)
             {
-                DetectorHealthMessage temp = new DetectorHealthMessage();
-                temp.Deserialize(data, ref index);
-                this.detectors.Add(temp.Name, temp);
+                DetectorHealthMessage detector = new DetectorHealthMessage();
+                detector.Deserialize(data, ref index);
+                this.detectors.Add(detector.Name, detector);
             }
         }
 
