@@ -189,9 +189,9 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // 214 BundleFinishedMessage Code
             else if (message.Type == BundleFinishedMessage.TypeId)
             {
-                BundleFinishedMessage bdf = new BundleFinishedMessage();
+                BundleFinishedMessage finished = new BundleFinishedMessage();
                 int index = 0;
-                bdf.Deserialize(message.DataAsArray(), ref index);
+                finished.Deserialize(message.DataAsArray(), ref index);
                 List<BundleFinishedDelegate> list;
                 lock (bundleFinishedDelegates)
                 {
@@ -199,7 +199,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 }
                 foreach (BundleFinishedDelegate del in list)
                 {
-                    del(bdf.Status);
+                    del(finished.Status);
                 }
             }
             #endregion
@@ -208,9 +208,9 @@ namespace Ralronix.IST.iGPS.PublicInterface
             // 213 NumMeasurementPointUpdateMessage Code
             else if (message.Type == NumMeasurementPointUpdateMessage.TypeId)
             {               
-                NumMeasurementPointUpdateMessage pos = new NumMeasurementPointUpdateMessage();
+                NumMeasurementPointUpdateMessage point = new NumMeasurementPointUpdateMessage();
                 int index = 0;
-                pos.Deserialize(message.DataAsArray(), ref index);
+                point.Deserialize(message.DataAsArray(), ref index);
                 List<FreenetworkCalibrationDelegate> list;
                 lock (FreeNetworkCalibrationDelegates)
                 {
@@ -218,7 +218,7 @@ namespace Ralronix.IST.iGPS.PublicInterface
                 }
                 foreach (FreenetworkCalibrationDelegate del in list)
                 {
-                    del(pos.FrameName, pos.MeasurementID);
+                    del(point.FrameName, point.MeasurementID);
                 }
             }
             #endregion
@@ -241,12 +241,12 @@ namespace Ralronix.IST.iGPS.PublicInterface
             //4000 iProbeButtonClickMessage Code
             else if (message.Type == iProbeButtonClickMessage.TypeId)
             {
-                iProbeButtonClickMessage iProbtn = new iProbeButtonClickMessage();
+                iProbeButtonClickMessage buttonClick = new iProbeButtonClickMessage();
                 int index = 0;
-                iProbtn.Deserialize(message.DataAsArray(), ref index);
-                foreach (iProbeButtonClickDelegate del in GetCallbacks(iProbeButtonClickDelegates, iProbtn.FrameName))
+                buttonClick.Deserialize(message.DataAsArray(), ref index);
+                foreach (iProbeButtonClickDelegate del in GetCallbacks(iProbeButtonClickDelegates, buttonClick.FrameName))
                 {
-                    del(iProbtn.FrameName, iProbtn.DeviceMessage.Message);
+                    del(buttonClick.FrameName, buttonClick.DeviceMessage.Message);
                 }
             }
             #endregion
@@ -1378,11 +1378,11 @@ namespace Ralronix.IST.iGPS.PublicInterface
         /// this function only after modifications to the iGPS setup. 
         /// </summary>
         /// <returns>ITransmitterPairsHealth object return null if no response from Server</returns>        
-        public ITransmitterPairsHealth GetMonumentTransmittersHealth(string detectorName)
+        public ITransmitterPairsHealth GetMonumentTransmittersHealth(string monumentName)
         {
             lock (requestedMessage)
             {
-                RequestMessage reqMsg = new RequestMessage(Request.GetMonumentTransmittersHealth, detectorName);
+                RequestMessage reqMsg = new RequestMessage(Request.GetMonumentTransmittersHealth, monumentName);
                 requestedMessage.Add(reqMsg);
                 StreamMessage msg = new StreamMessage(RequestMessage.TypeId, reqMsg.Serialize());
                 tcpConnection.Send(msg);
